@@ -1,0 +1,26 @@
+using SimpleJSON;
+
+public class Favourite
+{
+    public const string TEAM = "TEAM";
+    public const string LEAGUE = "LEAGUE";
+    public int Id;
+    public int PlayerId;
+    public string ItemId;
+    public string ItemType;
+    public string FavItemId;
+
+    public Favourite(JSONNode data)
+    {
+        Id = data["id"].AsInt;
+        PlayerId = data["playerId"].AsInt;
+        ItemId = data["itemId"];
+        ItemType = data["itemType"];
+        FavItemId = GetFavItemId(ItemType, ItemId);
+    }
+
+    public static string GetFavItemId(string itemType, string itemId)
+    {
+        return itemType + "_" + itemId;
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class LoadingPanel : MonoBehaviour {
+	
+	void Awake () {
+		StartUp.Initialize();
+	}
+}

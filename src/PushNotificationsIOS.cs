@@ -1,0 +1,6 @@
+/// <summary>
+/// Declares an empty subclass, so every behaviour comes from its base class.
+/// </summary>
+public class PushNotificationsIOS : Pushwoosh 
+{
+}

@@ -1,0 +1,50 @@
+using System;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace UnityEngine.UI.Extensions
+{
+    public class DateItem : MonoBehaviour
+    {
+        private static Color disabledColor = new Color(0.52f, 0.52f, 0.52f);
+        private static Color todayColor = new Color(0f / 255f, 0f / 255f, 0f / 255f);
+
+        public Text MonthDate;
+        public Text Day;
+
+        public DateTime Date;
+
+        // The actual object that handles clicking this date item
+        public Button ClickableArea;
+
+        public void UpdateUI(DateTime date, bool disabled = false)
+        {
+            Date = date;
+            MonthDate.text = date.ToString("dd");
+            Day.text = date.ToString("ddd").Substring(0, 2);
+
+            // coloring since some item may be out of range
+            if (disabled)
+            {
+                MonthDate.color = disabledColor;
+                Day.color = disabledColor;
+            }
+            else
+            {
+                if (date == DateTime.Today)
+                {
+                    MonthDate.color = todayColor;
+                    Day.color = todayColor;
+                }
+            }
+
+            ClickableArea.onClick.RemoveAllListeners();
+        }
+
+        public void AddClickListener(UnityAction action)
+        {
+            ClickableArea.onClick.AddListener(action);
+        }
+    }
+}
