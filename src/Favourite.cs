@@ -2,8 +2,8 @@ using SimpleJSON;
 
 public class Favourite
 {
-    public const string TEAM = "TEAM";
-    public const string LEAGUE = "LEAGUE";
+    public const string TYPE_TEAM = "TEAM";
+    public const string TYPE_LEAGUE = "LEAGUE";
     public int Id;
     public int PlayerId;
     public string ItemId;

@@ -19,7 +19,7 @@ public class InitalSettingsPanel : MonoBehaviour
 
         if (player.Favourites.Count == 0)
         {
-            SelectFirstFavourite.Show(true);
+            SelectFirstFavourite.Show(true, false, null);
         }
         else if (player.HasSettings())
         {

@@ -39,7 +39,7 @@ public class ManageFavsPage : BaseMainPage {
 		}
 	}
 
-	void SelectLeague () {
+	public void SelectLeague () {
 		GlobalEventManager.Broadcast(GlobalEvent.PLAY_CLICK_SOUND);
 		SelectFav.Show(false, true, OnAddFav);
 	}

@@ -59,7 +59,7 @@ public class ServerManager
 			GameServicesManager.Instance.AuthenticateUser((authStatus) => {
 				if(authStatus == 0){
 					string username = GameServicesManager.Instance.User.id.ToLower();
-					string password = GenerateSeededGuid(GameServicesManager.Instance.User.id.GetHashCode()).ToString();
+					string password = GenerateSeededGuid(StableHash(GameServicesManager.Instance.User.id)).ToString();
 					
 					RegisterLocalUser(username, password);
 				} else {
@@ -95,7 +95,7 @@ public class ServerManager
 	
 	private void SyncGuestAccount(){
 		string username = GameServicesManager.Instance.User.id.ToLower();
-		string password = GenerateSeededGuid(GameServicesManager.Instance.User.id.GetHashCode()).ToString();
+		string password = GenerateSeededGuid(StableHash(GameServicesManager.Instance.User.id)).ToString();
 		
 		Dictionary<string, string> parameters = new Dictionary<string, string>();
 		parameters.Add("authUsername", username);
@@ -123,6 +123,15 @@ public class ServerManager
 				GlobalEventManager.Broadcast(GlobalEvent.SHOW_MESSAGE, "An error occurred, please try again later");
 			}
 		});
+	}
+
+	// string.GetHashCode changes from run to run on .NET, so the password seed is hashed the same way on every run.
+	private int StableHash(string text){
+		int hash = 17;
+		foreach (char c in text) {
+			hash = unchecked(hash * 31 + c);
+		}
+		return hash;
 	}
 
 	private Guid GenerateSeededGuid(int seed){
@@ -282,7 +291,7 @@ public class ServerManager
 	public void UpgradeGuestAccount(){
 		if (GameServicesManager.Instance.User.authenticated) {
 			string username = GameServicesManager.Instance.User.id.ToLower ();
-			string password = GenerateSeededGuid (GameServicesManager.Instance.User.id.GetHashCode ()).ToString ();
+			string password = GenerateSeededGuid (StableHash (GameServicesManager.Instance.User.id)).ToString ();
 
 			if (PlayerPrefs.HasKey (PREFS_GUEST_HASH)) {
 				PlayerPrefs.DeleteKey (PREFS_GUEST_HASH);

@@ -15,7 +15,7 @@ namespace UnityEngine.UI.Extensions
 		public RectTransform Container;
 		public Button HideButton;
 
-		private List<MenuItem> menuItems;
+		private List<global::MenuItem> menuItems;
 		private Action<int> callback;
 		private float initalMinYAnchor;
 		private float initalMaxYAnchor;
@@ -27,7 +27,7 @@ namespace UnityEngine.UI.Extensions
 
 			Hide();
 			HideButton.interactable = false;
-			menuItems = new List<MenuItem>();
+			menuItems = new List<global::MenuItem>();
 			GlobalEventManager.AddListener<List<MenuItemData>, int, Action<int>>(GlobalEvent.SHOW_SELECTION_MENU, Show);
 		}			
     	
@@ -44,7 +44,7 @@ namespace UnityEngine.UI.Extensions
 
 			for(int i = 0; i < EMPTY_CELLS_COUNT; i++)
 			{
-				MenuItem menuItem = PoolingSystem.Instance.SpawnSelectionMenuItem();
+				global::MenuItem menuItem = PoolingSystem.Instance.SpawnSelectionMenuItem();
 				menuItems.Add(menuItem);
 
 				menuItem.UpdateUI(null);
@@ -53,7 +53,7 @@ namespace UnityEngine.UI.Extensions
 
 			for (int i = 0; i < items.Count; i++)
 			{
-				MenuItem menuItem = PoolingSystem.Instance.SpawnSelectionMenuItem();
+				global::MenuItem menuItem = PoolingSystem.Instance.SpawnSelectionMenuItem();
 				menuItems.Add(menuItem);
 
 				menuItem.UpdateUI(items[i]);
@@ -62,7 +62,7 @@ namespace UnityEngine.UI.Extensions
 
 			for(int j = 0; j < EMPTY_CELLS_COUNT; j++)
 			{
-				MenuItem menuItem = PoolingSystem.Instance.SpawnSelectionMenuItem();
+				global::MenuItem menuItem = PoolingSystem.Instance.SpawnSelectionMenuItem();
 				menuItems.Add(menuItem);
 
 				menuItem.UpdateUI(null);
@@ -77,7 +77,7 @@ namespace UnityEngine.UI.Extensions
 
 		private void ClearItems()
 		{
-			foreach(MenuItem menuItem in menuItems)
+			foreach(global::MenuItem menuItem in menuItems)
 			{
 				PoolingSystem.Instance.DespawnSelectionMenuItems(menuItem);
 			}
