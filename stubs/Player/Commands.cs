@@ -52,7 +52,7 @@ public static class Commands
                 case "set":
                     string spec = Arg(w, 1), value = Regex.Replace(rest, @"^\S+\s?", "");
                     int dot = spec.LastIndexOf('.');
-                    if (dot < 0 || spec.IndexOf('.') == dot && false) throw new Error("usage: set TYPE[#N].FIELD[.MEMBER] VALUE");
+                    if (dot < 0) throw new Error("usage: set TYPE[#N].FIELD[.MEMBER] VALUE");
                     Set(Resolve(spec.Substring(0, dot)), spec.Substring(dot + 1), value);
                     return "";
                 case "push":
