@@ -113,11 +113,11 @@ TutorialManager TutorialPopup.ContinueButton ContinueTutorial";
         },
         ["ShoppingPage"] = c =>
         {
-            foreach (var n in new[] { 100, 500, 1000, 2000, 4000, 10000 })
+            foreach (var (n, coins) in new[] { (100, 100), (500, 500), (1000, 1050), (2000, 2200), (4000, 4600), (10000, 12000) })
             {
                 var cell = Add<ShoppingCell>(Child(((ShoppingPage)c).ScrollView.content, "prod" + n + "coin"));
                 cell.ItemId = cell.name;
-                cell.CoinsValue.text = n.ToString();
+                cell.CoinsValue.text = coins.ToString();
                 ClickEvent(cell.gameObject).AddPersistentListener(cell, "Buy", cell.ItemId);
             }
         },
