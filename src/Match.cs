@@ -110,7 +110,7 @@ public class Match
                                        (MatchState == FINISHED_STATE && (AwayFTScore < 0 || HomeFTScore < 0))) && tsFromLastView > LIVE_EVENTS_UPDATE_TIMEOUT;
         bool ShouldUpdateLineups = tsFromLastView > LINEUP_UPDATE_TIMEOUT && ((MatchState == NON_STARTED_STATE && secFromMatchStart < LINEUP_UPDATE_TIME_BEFORE_MATCH_START) || 
                                                                               (MatchState == LIVE_STATE && -secFromMatchStart < LINEUP_UPDATE_TIME_AFTER_MATCH_START));
-        int daysBeforeTournamentEnd = (int)(DateTime.Now - MatchDate).TotalDays;
+        int daysBeforeTournamentEnd = (int)(MatchDate - DateTime.Now).TotalDays;
         long ODD_UPDATE_TIMEOUT = GetOddUpdateTimeout(daysBeforeTournamentEnd);
         bool ShouldUpdateOdds = (MatchState == NON_STARTED_STATE || -secFromMatchStart < BETTING_TIME_AFTER_MATCH_START) && tsFromLastView > ODD_UPDATE_TIMEOUT;
         if (ShouldUpdateLiveEvents|| ShouldUpdateLineups || ShouldUpdateOdds) {

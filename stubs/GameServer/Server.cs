@@ -232,7 +232,8 @@ public static class Server
         R("GET", "/challenges/getChallenge", q =>
         {
             var p = q.P;
-            if (p.Cur < 0 && q.Now >= p.Due) p.Cur = p.Answered % Challenges.Length;
+            // A challenge handed out stays due until the next midnight: the game's pending prompt reads that date.
+            if (p.Cur < 0 && q.Now >= p.Due) { p.Cur = p.Answered % Challenges.Length; p.Due = DateTime.Today.AddDays(1).ToUniversalTime(); }
             return p.Cur < 0 ? Ok(new { challengeTime = Ms(p.Due) }) : Ok(new { challenge = Challenges[p.Cur].F });
         });
         R("POST", "/challenges/submitAnswer", q =>
