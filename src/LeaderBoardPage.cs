@@ -60,6 +60,7 @@ public class LeaderBoardPage : BaseMainTabPage {
 		ClearLeaderBoardElements ();
 		noDataLabel.SetActive(false);
 		playerInfoPanel.SetActive(true);
+		handleIndecator = false;
 		friendsOnly = true;
 		worldCoinsList = null;
 		worldWinsList = null;
@@ -159,6 +160,8 @@ public class LeaderBoardPage : BaseMainTabPage {
 			foreach (var entry in entries) {
 				InstantiateLeaderBoardElement(entry);
 			} 
+			noDataLabel.SetActive(false);
+			playerInfoPanel.SetActive(true);
 			UpdatePlayerInfo (playerEntry);
 		} else {
 			noDataLabel.SetActive(true);

@@ -28,21 +28,21 @@ public class SettingsPage : BaseMainTabPage {
 	public void ToggleFavTeamNotifications () {
 		GlobalEventManager.Broadcast (GlobalEvent.PLAY_CLICK_SOUND);
 		SettingsManager.Instance.ToggleFavTeamNotification (delegate() {
-			FavTeamToggle.isOn = true;
+			FavTeamToggle.isOn = PlayerManager.Instance.Player.IsFavTeamNotificationEnabled ();
 		});
 	}
 
 	public void ToggleFavLeagueNotifications () {
 		GlobalEventManager.Broadcast (GlobalEvent.PLAY_CLICK_SOUND);
 		SettingsManager.Instance.ToggleFavLeagueNotification (delegate() {
-			FavLeagueToggle.isOn = true;
+			FavLeagueToggle.isOn = PlayerManager.Instance.Player.IsFavLeagueNotificationEnabled ();
 		});
 	}
 
 	public void ToggleChallegesNotifications () {
 		GlobalEventManager.Broadcast (GlobalEvent.PLAY_CLICK_SOUND);
 		SettingsManager.Instance.ToggleChallengeNotification (delegate() {
-			ChallengeToggle.isOn = true;
+			ChallengeToggle.isOn = PlayerManager.Instance.Player.IsChallengeNotificationEnabled ();
 		});
 	}
 

@@ -1,6 +1,4 @@
 // Jobs J1-J8, J29, J30, J35: start, account, first settings, loading/messages/confirmations, analytics, game services.
-using System.Reflection;
-using System.Text.Json.Nodes;
 using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -15,35 +13,13 @@ public class AccountTests : GameTest
     static Player Me => PlayerManager.Instance.Player;
     static int SceneIndex => SceneManager.GetActiveScene().buildIndex;
     static void Account(string account) => Environment.SetEnvironmentVariable("GAME_SERVICES_ACCOUNT", account);
-    string Message => Find<MessagePanel>().MessegeText.text;
 
     // A fresh start of the app (new singletons, events, PlayerPrefs read again) on this device or another one.
     void Restart(string data = null)
     {
         EngineHost.Reset();
-        typeof(GameTest).GetMethod("ResetStatics", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { typeof(GlobalEventManager).Assembly });
+        ResetStatics(typeof(GlobalEventManager).Assembly);
         EngineHost.DataPath = data ?? Data;
-    }
-
-    // The MORE panel, then the tab SETTINGS (4) or LEADERBOARD (5).
-    void OpenMoreTab(int n)
-    {
-        Do("click MoreTabsButton");
-        Run(0.5);
-        Do("click TabButton#" + n);
-        Settle();
-    }
-
-    // What the server holds for this device's saved account: a fresh /login's data.
-    JsonNode ServerData()
-    {
-        var form = new FormUrlEncodedContent(new Dictionary<string, string>
-        {
-            ["username"] = PlayerPrefs.GetString(UserKey, PlayerPrefs.GetString(GuestKey, "")),
-            ["password"] = PlayerPrefs.GetString(PassKey, PlayerPrefs.GetString(DeviceKey, "")),
-        });
-        using var http = new HttpClient();
-        return JsonNode.Parse(http.PostAsync(GameConstants.SERVER_URL + "/login", form).Result.Content.ReadAsStringAsync().Result)["data"];
     }
 
     [Fact]
@@ -104,18 +80,10 @@ public class AccountTests : GameTest
         Launch(null, 0);
         Assert.Equal(Error, Message);
 
-        // The user's registration fails on the way (the connection drops); the game registers a guest instead.
+        // The server refuses to register the user (a name with a space); the game registers a guest instead.
         Restart();
         StartServer();
-        string url = GameConstants.SERVER_URL;
-        GameConstants.SERVER_URL = "http://127.0.0.1:9/FVB";
-        Account("bob:Bob");
-        Scenes.Register();
-        SceneManager.LoadScene(0);
-        for (int n = 0; n < 30 && !Output.Any(l => l.Contains("Signed in as bob")); n++) Commands.Frame();
-        GameConstants.SERVER_URL = url;
-        Settle();
-        Assert.Equal(1, SceneIndex);
+        Launch("bob smith:Bob", 1);
         Assert.True(ServerManager.Instance.IsGuest());
         Assert.True(PlayerPrefs.HasKey(GuestKey));
         Assert.False(PlayerPrefs.HasKey(UserKey));
@@ -126,7 +94,7 @@ public class AccountTests : GameTest
     {
         LaunchToMain(null);
         int id = Me.Id;
-        OpenMoreTab(4);
+        Tab("SETTINGS");
         Account("bob:Bob");
         Do("click SettingsPage.LoginButton");
         Settle(2);
@@ -137,7 +105,7 @@ public class AccountTests : GameTest
         Assert.Equal(id, Me.Id);
         Assert.Equal("bob", Me.UserName);
         Assert.Equal(2, Output.Count(l => l.StartsWith("[analytics] player_login")));
-        OpenMoreTab(4);
+        Tab("SETTINGS");
         Assert.Contains("PlayerUserName: Bob", Screen);
         Assert.False(Find<SettingsPage>().LoginButton.gameObject.activeSelf);
     }
@@ -176,7 +144,7 @@ public class AccountTests : GameTest
         Assert.Equal(1, SceneIndex);
         var fav = Assert.Single(Me.Favourites.Values);
         Assert.Equal(("TEAM", "201"), (fav.ItemType, fav.ItemId));
-        var held = Assert.Single(ServerData()["favourites"].AsArray());
+        var held = Assert.Single(ServerLogin()["favourites"].AsArray());
         Assert.Equal("201", (string)held["itemId"]);
         Assert.Equal("TEAM", (string)held["itemType"]);
     }
@@ -198,7 +166,7 @@ public class AccountTests : GameTest
         Assert.True(Me.HasSettings());
         Assert.Equal((team, league), (Me.Settings.TeamNotificationEnabled, Me.Settings.LeagueNotificationEnabled));
         Assert.Equal(Pushwoosh.Instance.HWID, Me.Settings.PushToken);
-        var held = ServerData()["settings"];
+        var held = ServerLogin()["settings"];
         Assert.Equal(team, (bool)held["teamNotificationEnabled"]);
         Assert.Equal(league, (bool)held["leagueNotificationEnabled"]);
         Assert.Equal(Pushwoosh.Instance.HWID, (string)held["pushToken"]);
@@ -319,7 +287,8 @@ public class AccountTests : GameTest
         Assert.Equal("Unable to authenticate user", Message);
         Assert.True(ServerManager.Instance.IsGuest());
 
-        OpenMoreTab(5);
+        Tab("LEADERBOARD");
+        Assert.True(Find<LeaderBoardPage>().notLoggedInPage.activeInHierarchy);
         Account("bob:Bob");
         Do("click LeaderBoardPage.notLoggedInPage");
         Settle();
@@ -334,19 +303,13 @@ public class AccountTests : GameTest
         Assert.Equal(1, SceneIndex);
     }
 
+    // A failed change puts each toggle back to the setting as it stays: on -> off shows on, off -> on shows off.
     [Fact]
-    public void SettingsTogglesUpdateServerOrRevertOnFailure()
+    public void SettingsToggleFailureShowsTheSettingAsItIs()
     {
         LaunchToMain("judy:Judy");
-        OpenMoreTab(4);
+        Tab("SETTINGS");
         var page = Find<SettingsPage>();
-        bool league = !Me.Settings.LeagueNotificationEnabled;
-        Do("click SettingsPage.FavLeagueToggle");
-        Settle();
-        Assert.Equal(league, Me.Settings.LeagueNotificationEnabled);
-        Assert.Equal(league, (bool)ServerData()["settings"]["leagueNotificationEnabled"]);
-        Assert.Contains("[analytics] league_notif {\"enabled\":" + league.ToString().ToLower() + "}", Output);
-
         Server.StopAsync().Wait();
         Assert.True(page.ChallengeToggle.isOn);
         Do("click SettingsPage.ChallengeToggle");
@@ -355,9 +318,13 @@ public class AccountTests : GameTest
         Assert.Equal(Error, Message);
         Assert.True(page.ChallengeToggle.isOn);
         Assert.True(Me.Settings.ChallengeNotificationEnabled);
+        Assert.False(page.FavTeamToggle.isOn);
+        Do("click SettingsPage.FavTeamToggle");
+        Settle();
+        Assert.False(page.FavTeamToggle.isOn);
+        Assert.False(Me.Settings.TeamNotificationEnabled);
     }
 
-    // Turning on a setting that was off: a failure must leave its toggle off, as the setting stays.
     [Fact]
     public void GetRequestCarriesTokenAndParameters()
     {

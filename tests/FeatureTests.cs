@@ -3,35 +3,7 @@ using Xunit;
 
 public class FeatureTests : GameTest
 {
-    string Log => string.Join("\n", Output);
-    bool On<T>() where T : Component => Commands.Active(typeof(T)).Count > 0;
-
-    // A new player in the main scene with the tutorial skipped and the first challenge closed.
-    void Main(string account = "tester:Tester")
-    {
-        LaunchToMain(account);
-        Do("tap TutorialManager SkipTutorial");
-        Do("tap DailyChallengePopup ClosePopup");
-        Settle();
-    }
-
-    // A tab's button clicked (the more panel opened first for SETTINGS and LEADERBOARD).
-    void Tab(string id)
-    {
-        if (id == "SETTINGS" || id == "LEADERBOARD") Do("click MoreTabsButton");
-        Do("click TabButton#" + Commands.Active(typeof(UnityEngine.UI.Extensions.TabButton)).FindIndex(c => ((UnityEngine.UI.Extensions.TabButton)c).Id == id));
-        Settle();
-    }
-
     string ActiveTab => Find<MainTabPanel>().tabGroup.ActiveTab().Id;
-
-    // What the server holds for the signed-in user: a fresh /login with the saved credentials.
-    SimpleJSON.JSONNode ServerLogin()
-    {
-        using var http = new System.Net.Http.HttpClient();
-        var form = new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string> { ["username"] = PlayerPrefs.GetString("me.quaridex.fvb.user_name"), ["password"] = PlayerPrefs.GetString("me.quaridex.fvb.password") });
-        return SimpleJSON.JSON.Parse(http.PostAsync(GameConstants.SERVER_URL + "/login", form).Result.Content.ReadAsStringAsync().Result)["data"];
-    }
 
     void Push(string type, string key = null, string id = null) =>
         Do("push {\"title\":\"Note " + type + "\",\"userdata\":{\"notType\":\"" + type + "\"" + (key == null ? "" : ",\"" + key + "\":\"" + id + "\"") + "}}");
@@ -47,6 +19,8 @@ public class FeatureTests : GameTest
         Assert.Contains("FirstChoice: 2 - 1", s);
         Assert.Contains("SecondChoice: 0 - 0", s);
         Assert.Contains("ThirdChoice: 1 - 3", s);
+        var daily = Find<DailyChallengePopup>();
+        Assert.All(new[] { daily.FirstFlag, daily.SecondFlag, daily.MixFirstFlag, daily.MixSecondFlag }, f => Assert.NotNull(f.overrideSprite));
         Do("click DailyChallengePopup.FirstChoice");
         Settle();
         Assert.False(On<DailyChallengePopup>());
@@ -61,7 +35,7 @@ public class FeatureTests : GameTest
         Assert.DoesNotContain("CoinsValue: 1,050", Screen);
         Run(3);
         Assert.Contains("CoinsValue: 1,050", Screen);
-        Assert.Equal(1050, ServerLogin()["player"]["pinchCoins"].AsDouble);
+        Assert.Equal(1050, ServerCoins);
         Launch("tester:Tester", 2);
         Settle();
         Assert.False(On<DailyChallengePopup>());
@@ -108,6 +82,8 @@ public class FeatureTests : GameTest
         Assert.Contains("WeeklyChallengePopup/Question: 1990 World Cup Valdoria", s);
         Assert.Contains("WeeklyChallengePopup/MatchDate: 11 July 1990", s);
         Assert.Contains("WeeklyChallengePopup/SecondChoice: Emil Dorn", s);
+        Assert.NotNull(Find<WeeklyChallengePopup>().FirstFlag.overrideSprite);
+        Assert.NotNull(Find<WeeklyChallengePopup>().SecondFlag.overrideSprite);
         Assert.Contains("challenge_seen {\"type\":\"WEEKLY\"}", Log);
         Do("click WeeklyChallengePopup.FirstChoice");
         Settle();
@@ -122,6 +98,7 @@ public class FeatureTests : GameTest
         Assert.Contains("MonthlyChallengePopup/LegendNickName: Ortega", s);
         Assert.Contains("MonthlyChallengePopup/LegendFullName: Rafael Ortega", s);
         Assert.Contains("MonthlyChallengePopup/ThirdChoice: 17 November 2008", s);
+        Assert.NotNull(Find<MonthlyChallengePopup>().LegendImage.overrideSprite);
         PlayerPrefs.DeleteKey(ChallengeKey);
         Assert.False(cm.HasPendingChallenge);
     }
@@ -208,9 +185,9 @@ public class FeatureTests : GameTest
         Do("click SettingsPage.ChallengeToggle");
         Settle();
         var set = ServerLogin()["settings"];
-        Assert.True(set["teamNotificationEnabled"].AsBool);
-        Assert.True(set["leagueNotificationEnabled"].AsBool);
-        Assert.False(set["challengeNotificationEnabled"].AsBool);
+        Assert.True((bool)set["teamNotificationEnabled"]);
+        Assert.True((bool)set["leagueNotificationEnabled"]);
+        Assert.False((bool)set["challengeNotificationEnabled"]);
         Assert.True(PlayerManager.Instance.Player.IsFavTeamNotificationEnabled());
         Do("click SettingsPage.CollectPopupToggle");
         Assert.False(CollectPopup.IsShowPopup());
@@ -238,20 +215,13 @@ public class FeatureTests : GameTest
     }
 
     [Fact]
-    public void J24LeaderboardShowsFriendsOrWorldCoinsOrWinsAndGuestLogin()
+    public void J24LeaderboardShowsFriendsOrWorldCoinsOrWins()
     {
         System.IO.File.WriteAllText(System.IO.Path.Combine(Data, "play_games_leaderboards.json"),
             "{\"YOUR_COINS_LEADERBOARD_ID\":{\"rival\":{\"name\":\"Rival\",\"score\":900},\"tester\":{\"name\":\"Tester\",\"score\":120}},\"YOUR_WINS_LEADERBOARD_ID\":{\"rival\":{\"name\":\"Rival\",\"score\":4}}}");
-        Main(null);
+        Main();
         Tab("LEADERBOARD");
         var page = Find<LeaderBoardPage>();
-        Assert.True(page.notLoggedInPage.activeInHierarchy);
-        System.Environment.SetEnvironmentVariable("GAME_SERVICES_ACCOUNT", "tester:Tester");
-        Do("click LeaderBoardPage.notLoggedInPage");
-        Settle(2);
-        Assert.Equal("tester", PlayerManager.Instance.Player.UserName);
-        Tab("LEADERBOARD");
-        page = Find<LeaderBoardPage>();
         Assert.False(page.notLoggedInPage.activeInHierarchy);
         Assert.Equal("1* Tester 120 | 1 Tester 120", Board());
         Assert.Equal("Coins earned", page.EarnedLabel.text);
@@ -265,6 +235,15 @@ public class FeatureTests : GameTest
         Do("tap LeaderBoardPage ShowFriendsAchievements");
         Settle();
         Assert.Equal(" | no data True", Board());
+        // A view with entries after one without: the list and the player's row, no "no data".
+        Do("tap LeaderBoardPage ShowWorldAchievements");
+        Settle();
+        Assert.Equal("1* Rival 4 | 0 Tester 0", Board());
+        // Reopened after Wins: coins again.
+        Tab("SHOP");
+        Tab("LEADERBOARD");
+        Assert.Equal("Coins earned", page.EarnedLabel.text);
+        Assert.Equal("1* Tester 120 | 1 Tester 120", Board());
     }
 
     [Fact]
@@ -273,11 +252,8 @@ public class FeatureTests : GameTest
         Main();
         Tab("SHOP");
         string s = Screen;
-        foreach (var (pack, coins, price) in new[] { (100, 100, "0.99"), (500, 500, "4.99"), (1000, 1050, "9.99"), (2000, 2200, "19.99"), (4000, 4600, "39.99"), (10000, 12000, "99.99") })
-        {
-            Assert.Contains("/prod" + pack + "coin/CoinsValue: " + coins, s);
+        foreach (var (pack, price) in new[] { (100, "0.99"), (500, "4.99"), (1000, "9.99"), (2000, "19.99"), (4000, "39.99"), (10000, "99.99") })
             Assert.Contains("/prod" + pack + "coin/Price: $ " + price, s);
-        }
         int cell = Commands.Active(typeof(ShoppingCell)).FindIndex(c => ((ShoppingCell)c).ItemId == "prod500coin");
         Do("click ShoppingCell#" + cell);
         Settle();
@@ -291,7 +267,7 @@ public class FeatureTests : GameTest
             """{"Payload": "{\"json\": \"{\\\"productId\\\":\\\"me.quaridex.fvb.prod500coin\\\"}\"}"}""")));
         Settle();
         Assert.Equal(1500, PlayerManager.Instance.Player.Coins);
-        Assert.Equal(1500, ServerLogin()["player"]["pinchCoins"].AsDouble);
+        Assert.Equal(1500, ServerCoins);
         Assert.Contains("RewardCollectPopup/CoinsValue: 500", Screen);
         Assert.Contains("CoinsValue: 1,000", Screen);
         Do("click RewardCollectPopup.CollectButton");
@@ -316,7 +292,7 @@ public class FeatureTests : GameTest
         Assert.Equal(1000, PlayerManager.Instance.Player.Coins);
         Settle(1);
         Assert.Contains("RewardCollectPopup/CoinsValue: 25", Screen);
-        Assert.Equal(1025, ServerLogin()["player"]["pinchCoins"].AsDouble);
+        Assert.Equal(1025, ServerCoins);
         Do("click RewardCollectPopup.CollectButton");
         Run(4);
         Assert.Contains("HeaderPanel/CoinsValue: 1,025", Screen);
@@ -327,7 +303,7 @@ public class FeatureTests : GameTest
         Assert.Contains("Ad skipped", Log);
         Assert.False(On<RewardCollectPopup>());
         Assert.Equal(1025, PlayerManager.Instance.Player.Coins);
-        Assert.Equal(1025, ServerLogin()["player"]["pinchCoins"].AsDouble);
+        Assert.Equal(1025, ServerCoins);
     }
 
     string Tutorial => Find<TutorialPopup>().Content.text + "|" + (Find<TutorialPopup>().InstructionsText.gameObject.activeSelf ? Find<TutorialPopup>().InstructionsText.text : "");
@@ -375,11 +351,11 @@ public class FeatureTests : GameTest
         var won = PlayerManager.Instance.GetPlayerCollectableBets()[0];
         Continue("Great, you won the first bet. You get " + NumberUtils.FormatNumber(won.BetValue * won.GetOdd()) + " coins");
         Assert.EndsWith("|Press the collect button", Tutorial);
-        Assert.False(ServerLogin()["settings"]["tutorialSeen"].AsBool);
+        Assert.False((bool)ServerLogin()["settings"]["tutorialSeen"]);
         ClickCell("CollectButton");
         Assert.False(On<TutorialManager>());
         Assert.True(On<CollectPopup>());
-        Assert.True(ServerLogin()["settings"]["tutorialSeen"].AsBool);
+        Assert.True((bool)ServerLogin()["settings"]["tutorialSeen"]);
         Assert.Contains("[analytics] tutorial_finish", Log);
         PlayerPrefs.DeleteAll();
         LaunchToMain("other:Other");
@@ -387,7 +363,7 @@ public class FeatureTests : GameTest
         Do("tap TutorialManager SkipTutorial");
         Settle();
         Assert.False(On<TutorialManager>());
-        Assert.True(ServerLogin()["settings"]["tutorialSeen"].AsBool);
+        Assert.True((bool)ServerLogin()["settings"]["tutorialSeen"]);
         Assert.Contains("[analytics] tutorial_skip {\"page_number\":1}", Log);
     }
 

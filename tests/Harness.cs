@@ -1,6 +1,7 @@
 // Test harness: the game server stand-in in-process on a free loopback port, the Player's scenes and
 // commands, and the engine's frames; each test starts from fresh singletons, events and PlayerPrefs.
 using System.Reflection;
+using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -13,6 +14,7 @@ public abstract class GameTest : IDisposable
     protected WebApplication Server;
     protected readonly string Data = Directory.CreateTempSubdirectory("fvb").FullName;
     protected readonly List<string> Output = new List<string>();
+    protected string Log => string.Join("\n", Output);
 
     protected GameTest()
     {
@@ -28,7 +30,7 @@ public abstract class GameTest : IDisposable
     void Capture(string kind, string message) => Output.Add("[" + kind + "] " + message);
 
     // Forgets the game's singletons, listeners and open pages, as a fresh start of the app would.
-    static void ResetStatics(Assembly assembly)
+    protected static void ResetStatics(Assembly assembly)
     {
         foreach (Type type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters && !t.Name.StartsWith("<")))
             foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
@@ -69,6 +71,39 @@ public abstract class GameTest : IDisposable
         Settle();
         Assert.True(2 == SceneManager.GetActiveScene().buildIndex, string.Join("\n", Output));
     }
+
+    // A new player in the main scene with the tutorial skipped and the first challenge closed.
+    protected void Main(string account = "tester:Tester")
+    {
+        LaunchToMain(account);
+        Do("tap TutorialManager SkipTutorial");
+        Do("tap DailyChallengePopup ClosePopup");
+        Settle();
+    }
+
+    // A main tab's button clicked (the more panel opened first for SETTINGS and LEADERBOARD).
+    protected void Tab(string id)
+    {
+        if (id == "SETTINGS" || id == "LEADERBOARD") Do("click MoreTabsButton");
+        Do("click TabButton#" + Commands.Active(typeof(UnityEngine.UI.Extensions.TabButton)).FindIndex(c => ((UnityEngine.UI.Extensions.TabButton)c).Id == id));
+        Settle();
+    }
+
+    // What the server holds for this device's saved user or guest: a fresh /login's data.
+    protected JsonNode ServerLogin()
+    {
+        var form = new FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["username"] = PlayerPrefs.GetString("me.quaridex.fvb.user_name", PlayerPrefs.GetString("me.quaridex.fvb.guest_hash", "")),
+            ["password"] = PlayerPrefs.GetString("me.quaridex.fvb.password", PlayerPrefs.GetString("me.quaridex.fvb.device_id", "")),
+        });
+        using var http = new HttpClient();
+        return JsonNode.Parse(http.PostAsync(GameConstants.SERVER_URL + "/login", form).Result.Content.ReadAsStringAsync().Result)["data"];
+    }
+
+    protected double ServerCoins => (double)ServerLogin()["player"]["pinchCoins"];
+    protected string Message => Find<MessagePanel>().MessegeText.text;
+    protected bool On<T>() where T : Component => Commands.Active(typeof(T)).Count > 0;
 
     protected string Do(string command)
     {

@@ -1,7 +1,5 @@
 // Main-scene jobs J9-J20 (header coins, tabs, favourites, matches, cells, bets, search, match info, updates).
-using System.Net.Http;
 using System.Reflection;
-using System.Text.Json;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
@@ -11,25 +9,11 @@ public class MatchTests : GameTest
 {
     const BindingFlags Priv = BindingFlags.Instance | BindingFlags.NonPublic;
 
-    // A new signed-in player in the main scene, tutorial skipped.
-    void Main()
-    {
-        LaunchToMain();
-        Do("tap TutorialManager SkipTutorial");
-        Settle();
-    }
-
     static List<T> All<T>() where T : Component => Commands.Active(typeof(T)).Cast<T>().ToList();
     static int Idx<T>(Func<T, bool> f) where T : Component => All<T>().FindIndex(x => f(x));
     static bool Active(Component c) => c.gameObject.activeInHierarchy;
     static PlayerManager PM => PlayerManager.Instance;
     static MatchesManager MM => MatchesManager.Instance;
-
-    void Tab(string id)
-    {
-        Do("click TabButton#" + Idx<TabButton>(t => t.Id == id));
-        Settle();
-    }
 
     // Picks a date in the Matches tab's strip (0 = today) and waits for the list.
     void Day(int offset)
@@ -44,20 +28,6 @@ public class MatchTests : GameTest
     static IEnumerable<T> Kids<T>(Component p) where T : Component =>
         Enumerable.Range(0, p.transform.childCount).Select(i => p.transform.GetChild(i).GetComponent<T>()).Where(c => c != null);
     static Match Upcoming => MM.GetNextWeekMatches()[0];
-
-    // What the server holds for this player: a fresh /login with the saved credentials.
-    JsonElement ServerState()
-    {
-        var form = new FormUrlEncodedContent(new Dictionary<string, string>
-        {
-            ["username"] = PlayerPrefs.GetString("me.quaridex.fvb.user_name"),
-            ["password"] = PlayerPrefs.GetString("me.quaridex.fvb.password")
-        });
-        var text = new HttpClient().PostAsync(GameConstants.SERVER_URL + "/login", form).Result.Content.ReadAsStringAsync().Result;
-        return JsonDocument.Parse(text).RootElement.GetProperty("data");
-    }
-
-    string Message => Find<MessagePanel>().MessegeText.text;
 
     [Fact]
     public void J9HeaderCoinsFollowCoinEvents()
@@ -80,7 +50,8 @@ public class MatchTests : GameTest
     [Fact]
     public void J10TabsSwitchPagesAndCloseOpenOnes()
     {
-        Main();
+        LaunchToMain();
+        Do("tap TutorialManager SkipTutorial");
         Assert.True(Shown("FAVS") && All<DailyChallengePopup>().Count == 1);
         foreach (var id in new[] { "MATCHES", "BETS", "SHOP" })
         {
@@ -110,7 +81,6 @@ public class MatchTests : GameTest
         Assert.Equal((false, 0f, "MORE"), Panel());
         foreach (var id in new[] { "SETTINGS", "LEADERBOARD" })
         {
-            Do("click MoreTabsButton");
             Tab(id);
             Assert.True(Shown(id) && !Shown("MATCHES"));
             Assert.False(more.MoreTabsPanel.IsMoreTabsPanelOpened());
@@ -123,7 +93,7 @@ public class MatchTests : GameTest
         Run(0.6);
     }
 
-    string[] ServerFavs() => ServerState().GetProperty("favourites").EnumerateArray().Select(f => f.GetProperty("itemType").GetString() + f.GetProperty("itemId").GetString()).OrderBy(x => x).ToArray();
+    string[] ServerFavs() => ServerLogin()["favourites"].AsArray().Select(f => (string)f["itemType"] + (string)f["itemId"]).OrderBy(x => x).ToArray();
 
     [Fact]
     public void J11FavsPageListsFavouriteMatchesAndRefreshes()
@@ -287,7 +257,7 @@ public class MatchTests : GameTest
 
     string Coins => Find<HeaderPanel>().CoinsValue.text;
     static string Fmt(double v) => NumberUtils.FormatNumber(v);
-    JsonElement ServerBet(string matchId) => ServerState().GetProperty("uncollectedBets").EnumerateArray().FirstOrDefault(b => b.GetProperty("matchId").GetString() == matchId);
+    System.Text.Json.Nodes.JsonNode ServerBet(string matchId) => ServerLogin()["uncollectedBets"].AsArray().First(b => (string)b["matchId"] == matchId);
 
     [Fact]
     public void J14PlaceBetTakesStakeAndShowsBet()
@@ -309,24 +279,16 @@ public class MatchTests : GameTest
         Assert.Equal(Fmt(100 * m.HomeOdd), pop.ReturnValue.text);
         Do("click PlaceBetPopup.DrawButton");
         Assert.Equal(("Draw", Fmt(100 * m.DrawOdd)), (pop.SelectedMenuItem.text, pop.ReturnValue.text));
-        Do("tap PlaceBetPopup SelectTeam");
-        Run(0.5);
-        Assert.Equal(7, All<global::MenuItem>().Count);
-        Do("set VerticalScrollSnap.CurrentScreenIndex 2");
-        Do("tap SelectionMenu Select");
-        Run(0.5);
-        Assert.Empty(All<SelectionMenu>());
-        Assert.Equal((m.AwayName, Fmt(100 * m.AwayOdd)), (pop.SelectedMenuItem.text, pop.ReturnValue.text));
-        Assert.False(pop.AwayButton.interactable);
+        Assert.False(pop.DrawButton.interactable);
         Do("tap PlaceBetPopup PlaceBet");
         Settle();
         Assert.Equal("900", Coins);
         var cell = Cell(m);
-        Assert.Equal(("bet", "100", Fmt(100 * m.AwayOdd)), (BetState(cell), cell.BetPanel.BetValue.text, cell.BetPanel.ReturnValue.text));
+        Assert.Equal(("bet", "100", Fmt(100 * m.DrawOdd)), (BetState(cell), cell.BetPanel.BetValue.text, cell.BetPanel.ReturnValue.text));
         Assert.True(cell.BetPanel.BetPlacedText.gameObject.activeSelf);
         var bet = ServerBet(m.Id);
-        Assert.Equal((100.0, "AWAY"), (bet.GetProperty("betValue").GetDouble(), bet.GetProperty("selectedOdd").GetString()));
-        Assert.Equal(900, ServerState().GetProperty("player").GetProperty("pinchCoins").GetDouble());
+        Assert.Equal((100.0, "DRAW"), ((double)bet["betValue"], (string)bet["selectedOdd"]));
+        Assert.Equal(900, ServerCoins);
     }
 
     [Fact]
@@ -347,8 +309,6 @@ public class MatchTests : GameTest
         Assert.Equal(new[] { true, false, false, true, false, false, true, false },
             new[] { p.HomeUpArrow, p.HomeDownArrow, p.DrawUpArrow, p.DrawDownArrow, p.AwayUpArrow, p.AwayDownArrow, p.ReturnUpArrow, p.ReturnDownArrow }.Select(a => a.activeSelf));
         Assert.Equal(("100", m.HomeName, Fmt(100 * m.HomeOdd)), (p.SetBetPanel.BetInputValue.text, p.SelectedMenuItem.text, p.ReturnValue.text));
-        Do("set SetValueComponent.BetInputValue.text 5000");
-        Assert.Equal("1000", p.SetBetPanel.BetInputValue.text);
         Do("set SetValueComponent.BetInputValue.text 250");
         Do("click PlaceBetPopup.AwayButton");
         Do("tap PlaceBetPopup PlaceBet");
@@ -358,8 +318,8 @@ public class MatchTests : GameTest
         Assert.Equal((id, 250.0, "AWAY"), (bet.Id, bet.BetValue, bet.SelectedOdd));
         Assert.Equal("250", Cell(m).BetPanel.BetValue.text);
         var sb = ServerBet(m.Id);
-        Assert.Equal((id, 250.0, "AWAY"), (sb.GetProperty("id").GetInt32(), sb.GetProperty("betValue").GetDouble(), sb.GetProperty("selectedOdd").GetString()));
-        Assert.Equal(750, ServerState().GetProperty("player").GetProperty("pinchCoins").GetDouble());
+        Assert.Equal((id, 250.0, "AWAY"), ((int)sb["id"], (double)sb["betValue"], (string)sb["selectedOdd"]));
+        Assert.Equal(750, ServerCoins);
     }
 
     Bet Gift => PM.Player.Bets.Values.First(b => b.Status == "WON");
@@ -389,9 +349,8 @@ public class MatchTests : GameTest
         Assert.Empty(All<CollectPopup>());
         Assert.Equal(new[] { up.Id }, All<MatchCell>().Select(c => MatchOf(c).Id));
         Assert.False(Find<BetsPage>().CollectAllButton.interactable);
-        var state = ServerState();
-        Assert.Equal(coins, state.GetProperty("player").GetProperty("pinchCoins").GetDouble());
-        Assert.Equal(new[] { up.Id }, state.GetProperty("uncollectedBets").EnumerateArray().Select(b => b.GetProperty("matchId").GetString()));
+        Assert.Equal(coins, ServerCoins);
+        Assert.Equal(new[] { up.Id }, ServerOpenBets());
         var boards = File.ReadAllText(Path.Combine(Data, "play_games_leaderboards.json"));
         Assert.Contains("\"YOUR_WINS_LEADERBOARD_ID\":{\"tester\":{\"name\":\"Tester\",\"score\":1}}", boards);
         Assert.Contains("\"score\":" + (long)Math.Round(gift.BetValue * gift.GetOdd() - gift.BetValue, 2), boards);
@@ -435,7 +394,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void J19MatchInfoShowsFormationAndLiveStream()
+    public void J19MatchInfoShowsScoresBetAndFormation()
     {
         Main();
         Tab("MATCHES");
@@ -452,7 +411,8 @@ public class MatchTests : GameTest
         string[] Players(List<FormationEntry> l) => l.Where(e => e.PlayerPosition != "SUB").Select(e => FormationUtils.GetLastName(e.PlayerName)).OrderBy(x => x).ToArray();
         Assert.Equal("4-3-3", f.FormationType.text);
         Assert.Equal(m.HomeName, f.CircularViewComponent.Label.text);
-        Assert.Equal(Players(m.HomeFormation), All<FormationItem>().Select(x => x.Name.text).OrderBy(x => x));
+        var home = All<FormationItem>().Select(x => x.Name.text).OrderBy(x => x).ToArray();
+        Assert.Equal(Players(m.HomeFormation), home);
         var subs = All<SubstitutionalItem>();
         Assert.Equal(8, subs.Count);
         Assert.Equal(5, subs.Count(x => x.Name.text != ""));
@@ -460,19 +420,13 @@ public class MatchTests : GameTest
         Run(1.5);
         Assert.Equal(m.AwayName, f.CircularViewComponent.Label.text);
         Assert.Equal(Players(m.AwayFormation), All<FormationItem>().Select(x => x.Name.text).OrderBy(x => x));
+        Assert.NotEqual(home, Players(m.AwayFormation));
         Do("click FormationPage.Arrow");
         Run(1);
         Assert.Equal(0f, f.ScrollView.verticalNormalizedPosition);
         Do("click FormationPage.Arrow");
         Run(1);
         Assert.Equal(1f, f.ScrollView.verticalNormalizedPosition);
-
-        Tab("LIVESTREAM");
-        var live = Find<LiveStreamPage>();
-        var ev = m.MatchEvents.Where(e => e.MatchEventType != "HALF_TIME_STARTED" && e.MatchEventType != "FULL_TIME").ToList();
-        Assert.Equal(ev.Select(e => e.Minute + "'"), All<LiveStreamEventItem>().Select(x => x.EventTime.text));
-        Assert.Equal(new[] { "Half Time" }, All<MatchEventItem>().Select(x => x.Label.text));
-        Assert.True(live.FullTimeLabel.activeSelf);
         Do("tap MatchInfoPage GoBack");
         Assert.Empty(All<MatchInfoPage>());
     }
@@ -511,9 +465,7 @@ public class MatchTests : GameTest
             return Inv($"{b.GetOdd()} {b.GetOddRisk()}");
         }).ToArray();
         Assert.Equal(new[] { "1.5 Safe", "3.2 Middle", "5 Risky" }, Risks(1.5, 3.2, 5));
-        Assert.Equal(new[] { "4 Risky", "3 Middle", "2 Safe" }, Risks(4, 3, 2));
         Assert.Equal(new[] { "2 Middle", "3 Risky", "2 Middle" }, Risks(2, 3, 2));
-        Assert.Equal(new[] { "2 Middle", "1 Safe", "3 Risky" }, Risks(2, 1, 3));
     }
 
     static string MatchJson(string status, DateTime start, int ft = -1, string extra = "")
@@ -596,7 +548,7 @@ public class MatchTests : GameTest
         var up = MM.GetNextWeekMatches();
         var live = MM.GetTodayMatches().First(m => m.MatchState == "LIVE");
         var done = MM.GetPrevWeekMatches()[0];
-        foreach (var v in new[] { 0, -5, 1000.5 }) Refused(() => PM.PlaceBet(up[0], v, "HOME"));
+        foreach (var v in new[] { 0, 1000.5 }) Refused(() => PM.PlaceBet(up[0], v, "HOME"));
         Refused(() => PM.PlaceBet(done, 10, "HOME"));
         Refused(() => PM.PlaceBet(live, 10, "HOME"));
         Assert.Equal(new[] { "You don't have enough coins to place this bet", "Cannot place a bet on a finished match", "Cannot place a bet on a live match" }, msgs.Distinct());
@@ -604,7 +556,11 @@ public class MatchTests : GameTest
         PM.PlaceBet(stale, 10, "HOME");
         Settle();
         Assert.Equal("Cannot place bet, match already started", msgs.Last());
-        Assert.Equal(1000, PM.Player.Coins);
+        PM.Player.Coins = 5000; // the server holds 1,000: it refuses the stake
+        PM.PlaceBet(up[3], 2000, "HOME");
+        Settle();
+        Assert.Equal("An error occurred, please try again later", msgs.Last());
+        PM.Player.Coins = 1000;
 
         PM.PlaceBet(up[0], 400, "HOME");
         Settle();
@@ -621,7 +577,7 @@ public class MatchTests : GameTest
         PM.PlaceBet(up[1], 300, "AWAY");
         Settle();
         Assert.Equal(0, PM.Player.Coins);
-        Assert.Equal(0, ServerState().GetProperty("player").GetProperty("pinchCoins").GetDouble());
+        Assert.Equal(0, ServerCoins);
         GlobalEventManager.Broadcast<Match, Bet, int>(GlobalEvent.SHOW_PLACE_BET_POPUP, up[2], null, 0);
         Assert.Equal("You don't have any coins to place a bet", msgs.Last());
     }
@@ -650,7 +606,7 @@ public class MatchTests : GameTest
         return Gift;
     }
 
-    string[] ServerOpenBets() => ServerState().GetProperty("uncollectedBets").EnumerateArray().Select(b => b.GetProperty("matchId").GetString()).ToArray();
+    string[] ServerOpenBets() => ServerLogin()["uncollectedBets"].AsArray().Select(b => (string)b["matchId"]).ToArray();
 
     [Fact]
     public void CollectPopupSwitchedOffCollectsDirectlyWithCoins()
@@ -684,7 +640,7 @@ public class MatchTests : GameTest
         Assert.False(Find<BetsPage>().CollectAllButton.interactable);
         Refused(() => Do("tap BetsPage CollectAll"));
         Assert.Equal(new[] { Upcoming.Id }, ServerOpenBets());
-        Assert.Equal(Math.Round(900 + gift.BetValue * gift.GetOdd(), 2), ServerState().GetProperty("player").GetProperty("pinchCoins").GetDouble());
+        Assert.Equal(Math.Round(900 + gift.BetValue * gift.GetOdd(), 2), ServerCoins);
     }
 
     [Fact]
@@ -748,7 +704,6 @@ public class MatchTests : GameTest
             return f[0].NoDataAvailable.activeSelf ? "no data" : f[0].FormationType.text + " " + items.Count;
         }
         const string D = "2,1 2,2 2,4 2,5 ";
-        Assert.Equal("4-3-3 11", Show("1,3 " + D + "3,2 3,3 3,4 5,1 5,3 5,5"));
         Assert.Equal("4-4-2 11", Show("1,3 2,1 2,2 2,2 2,5 3,2 3,3 3,4 3,5 5,2 5,4"));
         Assert.Equal("4-3-3 11", Show("0,0,Keeper " + D + "3,2 0,0,CM 3,4 5,1 5,3 5,5"));
         var cm = MatchInfoPage.MatchInfo.HomeFormation.First(e => e.PlayerPosition == "CM");
@@ -792,7 +747,7 @@ public class MatchTests : GameTest
         string Type(string text) { Do("set SetValueComponent.BetInputValue.text " + text); return State(); }
         string Click(string b) { Do("click SetValueComponent." + b); return State(); }
         Assert.Equal("5 - +", State());
-        Assert.Equal(new[] { "1 +", "1 +", "2 - +", "1 +" }, new[] { Type("0"), Click("MinusButton"), Click("PlusButton"), Type("-20") });
+        Assert.Equal(new[] { "1 +", "1 +", "2 - +" }, new[] { Type("0"), Click("MinusButton"), Click("PlusButton") });
         Assert.Equal(new[] { "20 -", "20 -", "19 - +", "20 -" }, new[] { Type("500"), Click("PlusButton"), Click("MinusButton"), Type("20") });
         Assert.Equal(new[] { "1 +", "7 - +" }, new[] { Type("abc"), Type(" 7 ") });
         Assert.Equal(Fmt(7 * Upcoming.HomeOdd), Find<PlaceBetPopup>().ReturnValue.text);

@@ -44,7 +44,7 @@ class Fixtures
             foreach (var l in doc.RootElement.GetProperty("leagues").EnumerateArray())
             {
                 var id = l.GetProperty("id").GetString();
-                var ts = l.GetProperty("teams").EnumerateArray().Select(t => new Team { Id = t.GetProperty("id").GetString(), Name = t.GetProperty("name").GetString(), League = id, N = Teams.Count }).ToList();
+                var ts = l.GetProperty("teams").EnumerateArray().Select((t, i) => new Team { Id = t.GetProperty("id").GetString(), Name = t.GetProperty("name").GetString(), League = id, N = Teams.Count + i }).ToList();
                 foreach (var t in ts) Teams[t.Id] = t;
                 Leagues.Add(id);
                 lg.Add((id, ts));

@@ -120,7 +120,7 @@ public static class Server
 
         R("POST", "/register/user", q =>
         {
-            if (string.IsNullOrEmpty(q["username"]) || string.IsNullOrEmpty(q["password"])) return No(400, "Username and password required");
+            if (!Regex.IsMatch(q["username"] ?? "", @"^[\w.@-]+$") || string.IsNullOrEmpty(q["password"])) return No(400, "A username of letters, digits, _ . @ - and a password required");
             if (users.ContainsKey(q["username"])) return No(403, "User already exists");
             users[q["username"]] = new Acc { Pass = q["password"], P = NewPlayer(q["username"]) };
             return Ok(null, "User registered");
@@ -147,7 +147,7 @@ public static class Server
         R("POST", "/register/auth/upgradeGuest", q =>
         {
             var name = q["authUsername"];
-            if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(q["authPassword"])) return No(400, "authUsername and authPassword required");
+            if (!Regex.IsMatch(name ?? "", @"^[\w.@-]+$") || string.IsNullOrEmpty(q["authPassword"])) return No(400, "An authUsername of letters, digits, _ . @ - and an authPassword required");
             if (users.ContainsKey(name)) return No(403, "User already exists");
             foreach (var k in users.Where(kv => kv.Value.P == q.P).Select(kv => kv.Key).ToList()) users.Remove(k);
             q.P.Name = name;
@@ -165,10 +165,10 @@ public static class Server
             if (!fx.ById.TryGetValue(q["matchId"] ?? "", out var m) || old != null && old.MatchId != m.Id) return No(404, "Unknown match");
             if (!Num(q["value"], out var v) || !new[] { "HOME", "DRAW", "AWAY" }.Contains(q["odd"])) return No(400, "Invalid value or odd");
             if (m.State(q.Now) != "NON_STARTED") return No(403, "Match already started");
-            if (old == null && p.Bets.Any(x => x.MatchId == m.Id)) return No(403, "A bet on this match already exists");
+            if (old == null && p.Bets.Any(x => x.MatchId == m.Id)) return No(400, "A bet on this match already exists");
             v = Math.Round(v, 2);
             double stake = old?.Value ?? 0;
-            if (v > p.Coins + stake) return No(403, "Not enough coins");
+            if (v > p.Coins + stake) return No(400, "Not enough coins");
             p.Coins = Math.Round(p.Coins + stake - v, 2);
             var bt = NewBet(m, q["odd"], v);
             if (old == null) p.Bets.Add(bt);

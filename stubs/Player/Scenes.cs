@@ -62,7 +62,7 @@ PlaceBetPopup SetBetPanel.onValueChanged CalculateReturn
 SetValueComponent PlusButton Plus
 SetValueComponent MinusButton Minus
 SetValueComponent BetInputValue.onValueChanged OnValueChanged
-SelectionMenu HideButton Close
+SelectionMenu HideButton Select
 CollectPopup CollectButton Collect
 CollectPopup ShowPopupToggle DontShow
 RewardCollectPopup CollectButton Collect
@@ -78,6 +78,22 @@ NotificationBar . Go
 TutorialManager TutorialPopup.ContinueButton ContinueTutorial";
 
     static readonly string[][] Rows = Wiring.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).Select(l => l.Split(' ')).ToArray();
+
+    // Fields built inside a panel of the same component, as each script's UpdateUI shows and hides them: TYPE PANEL FIELD...
+    const string Panels = @"
+MatchCellBetPanel PlaceNewBetPanel HomeOdd DrawOdd AwayOdd DrawButton
+MatchCellBetPanel BetStatusPanel BetPlacedText BetValue ReturnValue ReturnLabel CollectButton DismissButton HomeCircle DrawCircle AwayCircle
+MatchCellBetPanel BetCollectedPanel CollectedBetValue CollectedReturnValue CollectedReturnLabel
+MatchCell ScorePanel HomeTeamScore AwayTeamScore
+MatchCell MatchDatePanel MatchDate HourMarker
+MatchInfoPage BetValuePanel BetValue
+MatchInfoPage ReturnPanel ReturnValue
+MatchInfoPage FTScorePanel HomeFTScore AwayFTScore
+MatchInfoPage ScorePanel HomeScore AwayScore
+LeaderBoardPage playerInfoPanel Rank PlayerName Earned
+Accordion m_EmptyContent m_EmptyView";
+
+    static readonly string[][] PanelRows = Panels.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).Select(l => l.Split(' ')).ToArray();
 
     // Run before a component's empty fields are filled: scroll snaps share their ScrollView's object.
     static readonly Dictionary<string, Action<Component>> Pre = new()
@@ -104,6 +120,7 @@ TutorialManager TutorialPopup.ContinueButton ContinueTutorial";
             Tab<SettingsPage>(g, more.MoreTabsPanel, MainTabPanel.SETTINGS_TAB_ID, false, true);
             Tab<LeaderBoardPage>(g, more.MoreTabsPanel, "LEADERBOARD", false, true);
         },
+        ["MatchCell"] = c => ((MatchCell)c).Height = 200,
         ["MoreTabsButton"] = c => ((MoreTabsButton)c).MoreTabsPanel.MoreButton = c.transform,
         ["MatchInfoPage"] = c =>
         {
@@ -181,16 +198,18 @@ TutorialManager TutorialPopup.ContinueButton ContinueTutorial";
     static void Fill(Component c)
     {
         for (var t = c.GetType(); t != typeof(Component); t = t.BaseType)
-            foreach (var f in t.GetFields(All))
+            foreach (var f in t.GetFields(All).OrderBy(f => !PanelRows.Any(r => r[0] == t.Name && r[1] == f.Name)))
             {
                 Type ft = f.FieldType;
                 string key = t.Name + "." + f.Name;
                 if (!typeof(Object).IsAssignableFrom(ft) || ft.IsAbstract || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute))
                     || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || (Object)f.GetValue(c) != null || Skip.Contains(key)) continue;
+                var row = PanelRows.FirstOrDefault(r => r[0] == t.Name && r.Skip(2).Contains(f.Name));
+                Component p = row == null ? c : t.GetField(row[1], All).GetValue(c) is GameObject panel ? panel.transform : (Component)t.GetField(row[1], All).GetValue(c);
                 f.SetValue(c, t == typeof(PoolingSystem) || Prefabs.Contains(key) ? Prefab(ft)
-                    : ft == typeof(GameObject) ? Child(c, f.Name)
-                    : typeof(Transform).IsAssignableFrom(ft) ? Child(c, f.Name).transform
-                    : typeof(Component).IsAssignableFrom(ft) ? Near(c, ft) ?? Add(Child(c, f.Name), ft)
+                    : ft == typeof(GameObject) ? Child(p, f.Name)
+                    : typeof(Transform).IsAssignableFrom(ft) ? Child(p, f.Name).transform
+                    : typeof(Component).IsAssignableFrom(ft) ? Near(c, ft) ?? Add(Child(p, f.Name), ft)
                     : Asset(ft, f.Name));
             }
     }
