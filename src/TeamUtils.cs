@@ -56,19 +56,22 @@ public class TeamUtils
 
     public static string GetLeagueName(string leagueId)
     {
-        League league = GetLeagues().Find(x => x.Id == leagueId);
+        LoadData();
+        League league = leagues.Find(x => x.Id == leagueId);
         return league == null ? string.Empty : league.Name;
     }
 
     public static string GetTeamName(string teamId)
     {
-        Team team = GetTeams().Find(x => x.Id == teamId);
+        LoadData();
+        Team team = teams.Find(x => x.Id == teamId);
         return team == null ? string.Empty : team.Name;
     }
 
     public static string GetTeamAbbreviation(string teamId)
     {
-        Team team = GetTeams().Find(x => x.Id == teamId);
+        LoadData();
+        Team team = teams.Find(x => x.Id == teamId);
         return team == null ? string.Empty : team.Abbreviation;
     }
 

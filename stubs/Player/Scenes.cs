@@ -77,7 +77,9 @@ SearchComponent SearchField.onValueChanged Search
 NotificationBar . Go
 TutorialManager TutorialPopup.ContinueButton ContinueTutorial";
 
-    static readonly string[][] Rows = Wiring.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).Select(l => l.Split(' ')).ToArray();
+    static string[][] Table(string text) => text.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).Select(l => l.Split(' ')).ToArray();
+
+    static readonly string[][] Rows = Table(Wiring);
 
     // Fields built inside a panel of the same component, as each script's UpdateUI shows and hides them: TYPE PANEL FIELD...
     const string Panels = @"
@@ -93,7 +95,7 @@ MatchInfoPage ScorePanel HomeScore AwayScore
 LeaderBoardPage playerInfoPanel Rank PlayerName Earned
 Accordion m_EmptyContent m_EmptyView";
 
-    static readonly string[][] PanelRows = Panels.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).Select(l => l.Split(' ')).ToArray();
+    static readonly string[][] PanelRows = Table(Panels);
 
     // Run before a component's empty fields are filled: scroll snaps share their ScrollView's object.
     static readonly Dictionary<string, Action<Component>> Pre = new()
@@ -205,7 +207,8 @@ Accordion m_EmptyContent m_EmptyView";
                 if (!typeof(Object).IsAssignableFrom(ft) || ft.IsAbstract || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute))
                     || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || (Object)f.GetValue(c) != null || Skip.Contains(key)) continue;
                 var row = PanelRows.FirstOrDefault(r => r[0] == t.Name && r.Skip(2).Contains(f.Name));
-                Component p = row == null ? c : t.GetField(row[1], All).GetValue(c) is GameObject panel ? panel.transform : (Component)t.GetField(row[1], All).GetValue(c);
+                object panel = row == null ? c : t.GetField(row[1], All).GetValue(c);
+                Component p = panel as Component ?? ((GameObject)panel).transform;
                 f.SetValue(c, t == typeof(PoolingSystem) || Prefabs.Contains(key) ? Prefab(ft)
                     : ft == typeof(GameObject) ? Child(p, f.Name)
                     : typeof(Transform).IsAssignableFrom(ft) ? Child(p, f.Name).transform
