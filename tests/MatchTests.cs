@@ -304,7 +304,7 @@ public class MatchTests : GameTest
         int id = bet.Id;
         m.HomeOdd = bet.HomeOdd + 0.5;
         m.DrawOdd = bet.DrawOdd - 0.5;
-        Do("tap MatchCellBetPanel#0 ShowPlaceBetPopup 0");
+        Do("click MatchCellBetPanel#0.BetStatusPanel");
         var p = Find<PlaceBetPopup>();
         Assert.Equal(new[] { true, false, false, true, false, false, true, false },
             new[] { p.HomeUpArrow, p.HomeDownArrow, p.DrawUpArrow, p.DrawDownArrow, p.AwayUpArrow, p.AwayDownArrow, p.ReturnUpArrow, p.ReturnDownArrow }.Select(a => a.activeSelf));

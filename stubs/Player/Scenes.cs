@@ -32,6 +32,7 @@ MatchCell . ShowMatchInfo
 MatchCellBetPanel HomeOdd ShowPlaceBetPopup 0
 MatchCellBetPanel DrawButton ShowPlaceBetPopup 1
 MatchCellBetPanel AwayOdd ShowPlaceBetPopup 2
+MatchCellBetPanel BetStatusPanel ShowPlaceBetPopup 0
 MatchCellBetPanel CollectButton CollectBet
 MatchCellBetPanel DismissButton DismissBet
 FavouriteListItem FavToggle ToggleFavourite
