@@ -65,9 +65,9 @@ public class AdsManager : MonoBehaviour
 
 	private void ShowAd()
 	{
-		Application.targetFrameRate = -1;
 		if(Advertisement.IsReady("rewardedVideo"))
 		{
+			Application.targetFrameRate = -1;
 			Debug.Log("Showing UnityAds Video");
 			// For example, player id 42 gives the sid "0_42".
 			options.gamerSid = PLATFORM_ID + "_" + PlayerManager.Instance.Player.Id;

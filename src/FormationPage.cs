@@ -489,12 +489,18 @@ public class FormationPage : MonoBehaviour
         }
 
         //Remove Duplicates
-        while (count > 11)
+        while (count > 11 && invalidEntries.Count > 0)
         {
             foreach (FormationEntry entry in invalidEntries)
             {
                 int x = entry.PosX - 1;
                 int y = entry.PosY - 1;
+
+                if (formationMatrix[x, y] == null)
+                {
+                    invalidEntries.Remove(entry);
+                    break;
+                }
 
                 Debug.Log("Remove Duplicate , player name: " + formationMatrix[x, y].PlayerName);
 
@@ -582,6 +588,14 @@ public class FormationPage : MonoBehaviour
                     }
                     else
                     {
+                        if (end == 1)
+                        {
+                            formationMatrix[i, 3] = formationMatrix[i, end];
+                            formationMatrix[i, end] = null;
+
+                            end = 3;
+                        }
+
                         if (start != 1)
                         {
                             formationMatrix[i, 1] = formationMatrix[i, start];

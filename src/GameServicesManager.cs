@@ -25,6 +25,8 @@ public abstract class GameServicesManager : MonoBehaviour
 					instance = new GameObject (GAME_OBJECT_NAME);
 					DontDestroyOnLoad(instance);
 					instanceScript = instance.AddComponent<AndroidGameServicesManager>();
+				} else {
+					instanceScript = instance.GetComponent<GameServicesManager>();
 				}
 			}
 			

@@ -39,7 +39,7 @@ public class GroupAnimation : TweenAnimation
         while (i < animations.Count)
         {
             TweenAnimation animation = animations[i];
-            if (animation.RunAnimation(Time.fixedDeltaTime))
+            if (animation.RunAnimation(deltaTime))
             {
                 animations.RemoveAt(i);
             }

@@ -72,6 +72,7 @@ public class LeaderBoardPage : BaseMainTabPage {
 		playerFriendsCoins = null;
 
 		if(GameServicesManager.Instance.User.authenticated) {
+			notLoggedInPage.SetActive(false);
 			RequestLeaderBoardData ();
 		} else {
 			notLoggedInPage.SetActive(true);

@@ -30,6 +30,7 @@ public class SearshResultPage : BaseMainPage {
 	}
 
 	void Show (string id) {
+		ClearMatches ();
 		List<Match> matches = MatchesManager.Instance.GetTeamMatches (id);
 		foreach (Match match in matches) {
 			MatchCell cell = InstantiateMatchCell (match.Id);

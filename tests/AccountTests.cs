@@ -215,9 +215,12 @@ public class AccountTests : GameTest
     [Fact]
     public void J35AndroidServicesScoresAndLeaderboard()
     {
+        // A manager object that is already there is the one used.
+        var named = new GameObject("GameServicesManager").AddComponent<AndroidGameServicesManager>();
+        GameObject.DontDestroyOnLoad(named);
         LaunchToMain(null);
         var gs = GameServicesManager.Instance;
-        Assert.IsType<AndroidGameServicesManager>(gs);
+        Assert.Same(named, gs);
         Account("gus:Gus");
         int status = -1;
         gs.AuthenticateUser(s => status = s);
@@ -293,6 +296,13 @@ public class AccountTests : GameTest
         Do("click LeaderBoardPage.notLoggedInPage");
         Settle();
         Assert.Contains("This user is already associated with a game account", Find<ConfirmationPopup>().Message.text);
+        // Signed in but kept as a guest: the reopened leaderboard is no longer covered.
+        Do("tap ConfirmationPopup Close");
+        Tab("SHOP");
+        Tab("LEADERBOARD");
+        Assert.False(Find<LeaderBoardPage>().notLoggedInPage.activeInHierarchy);
+        Do("tap LeaderBoardPage Login");
+        Settle();
         Do("tap ConfirmationPopup Confirm");
         Run(2.5);
         Assert.True(PlayerPrefs.HasKey(GuestKey));

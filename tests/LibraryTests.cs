@@ -146,6 +146,12 @@ public class LibraryTests : GameTest
         Run(1);
         Assert.Equal(2, done);
         Assert.True(new ScaleTweenAnimation(fade.transform, Vector3.one, 0.2f).RunAnimation(0.2f));
+        // A group steps its children by the time it is given.
+        var group = new GroupAnimation();
+        fade.alpha = 0;
+        group.AddAnimation(new AlphaTweenAnimation(fade, 1, 1));
+        Assert.False(group.RunAnimation(0.5f));
+        Assert.Equal(0.5f, fade.alpha, 3);
     }
 
     [Fact]

@@ -170,6 +170,13 @@ public class MatchTests : GameTest
         Tab("MATCHES");
         var enabled = All<DateItem>().Where(d => d.MonthDate.color.r != 0.52f).Select(d => d.Date).ToList();
         Assert.Equal(Enumerable.Range(-7, 22).Select(i => DateTime.Today.AddDays(i)), enabled);
+        // On a new day (DATE_CHANGED) today's item shows yesterday in the plain color.
+        var today = All<DateItem>().First(d => d.Date == DateTime.Today);
+        var plain = All<DateItem>().First(d => d.Date == DateTime.Today.AddDays(1));
+        Assert.NotEqual(plain.MonthDate.color, today.MonthDate.color);
+        today.UpdateUI(DateTime.Today.AddDays(-1));
+        Assert.Equal((plain.MonthDate.color, plain.Day.color), (today.MonthDate.color, today.Day.color));
+        today.UpdateUI(DateTime.Today);
         Assert.Equal(new[] { "Northern League", "Southern Premier", "Eastern Cup" }, Leagues());
         Assert.Equal(new[] { true, false, false }, All<Accordion>().Select(a => a.header.extraToggle.isOn));
         ShowsDay(DateTime.Today);
@@ -389,6 +396,11 @@ public class MatchTests : GameTest
         MatchOf(next).AwayOdd = 9.5;
         GlobalEventManager.Broadcast(GlobalEvent.UPDATED_MATCH, MatchOf(next).Id);
         Assert.Equal("9.50", next.BetPanel.AwayOdd.text);
+        // A rival searched while these results show: the page lists the rival's matches only.
+        Do("tap MatchesPage Search");
+        Found("vis");
+        Do("tap SearchItem ApplaySreach");
+        Assert.Equal(MM.GetTeamMatches("203").Select(m => m.Id), Kids<MatchCell>(page.ScrollView.content).Select(c => MatchOf(c).Id));
         Do("tap SearshResultPage GoBack");
         Assert.Empty(All<SearshResultPage>());
     }
@@ -712,6 +724,12 @@ public class MatchTests : GameTest
         Assert.Equal("4-5-1 11", Show("1,3 " + D + "3,2 3,4 4,1 4,3 4,5 5,1"));
         Assert.Equal((5, 3), (MatchInfoPage.MatchInfo.HomeFormation[10].PosX, MatchInfoPage.MatchInfo.HomeFormation[10].PosY));
         Assert.Equal("no data", Show("1,3 " + D + "3,2 3,3 3,4 0,0 0,0 9,9"));
+        // Two forwards side by side on the left, and lineups of twelve or thirteen starters.
+        Assert.Equal("4-4-2 11", Show("1,3 " + D + "3,2 3,3 3,4 3,5 5,1 5,2"));
+        string twelve = null;
+        Assert.True(Task.Run(() => twelve = Show("1,3 " + D + "3,2 3,3 3,4 3,5 4,3 5,1 5,5")).Wait(10000), "twelve starters hang");
+        Assert.Equal("4-5-2 11", twelve);
+        Assert.Equal("4-5-2 11", Show("1,3 " + D + "3,2 3,3 3,3 3,3 3,4 4,3 5,2 5,4"));
     }
 
     static string Ev(string type, int min, int extra = 0, bool home = true) =>

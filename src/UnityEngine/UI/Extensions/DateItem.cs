@@ -18,6 +18,15 @@ namespace UnityEngine.UI.Extensions
         // The actual object that handles clicking this date item
         public Button ClickableArea;
 
+        // the colors the texts are given in the scene, for dates that are neither disabled nor today
+        private Color monthDateColor, dayColor;
+
+        private void Awake()
+        {
+            monthDateColor = MonthDate.color;
+            dayColor = Day.color;
+        }
+
         public void UpdateUI(DateTime date, bool disabled = false)
         {
             Date = date;
@@ -36,6 +45,11 @@ namespace UnityEngine.UI.Extensions
                 {
                     MonthDate.color = todayColor;
                     Day.color = todayColor;
+                }
+                else
+                {
+                    MonthDate.color = monthDateColor;
+                    Day.color = dayColor;
                 }
             }
 

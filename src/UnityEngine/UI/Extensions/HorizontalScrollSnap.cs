@@ -146,6 +146,8 @@ namespace UnityEngine.UI.Extensions
         // jumps directly at the given screen
         public void GoToDirectly(int screenIndex)
         {
+            _lerp = false;
+            _currentScreenIndex = screenIndex;
             _screensContainer.anchoredPosition = new Vector2(-screenIndex * _screenWidth, 0);
             _currentOverIndex = FindClosestFrom(_screensContainer.anchoredPosition);
         }

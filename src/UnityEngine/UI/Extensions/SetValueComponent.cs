@@ -64,7 +64,7 @@ namespace UnityEngine.UI.Extensions
 			{	
 				value = int.Parse(BetInputValue.text.Trim());
 			} 
-			catch(FormatException e) 
+			catch(Exception e) when (e is FormatException || e is OverflowException)
 			{
 				Debug.LogError(e.Message);
 				value = 1;
