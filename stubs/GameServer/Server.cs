@@ -57,6 +57,9 @@ public static class Server
     static Res Ok(object data, string msg = "OK") => new(200, msg, data);
     static Res No(int code, string msg) => new(code, msg, null);
 
+    // The user names the server takes: letters, digits and _ . @ -
+    static bool UserName(string name) => Regex.IsMatch(name ?? "", @"^[\w.@-]+$");
+
     public static WebApplication Start(string url, bool maintenance = false, string teamsPath = null)
     {
         var b = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
@@ -120,7 +123,7 @@ public static class Server
 
         R("POST", "/register/user", q =>
         {
-            if (!Regex.IsMatch(q["username"] ?? "", @"^[\w.@-]+$") || string.IsNullOrEmpty(q["password"])) return No(400, "A username of letters, digits, _ . @ - and a password required");
+            if (!UserName(q["username"]) || string.IsNullOrEmpty(q["password"])) return No(400, "A username of letters, digits, _ . @ - and a password required");
             if (users.ContainsKey(q["username"])) return No(403, "User already exists");
             users[q["username"]] = new Acc { Pass = q["password"], P = NewPlayer(q["username"]) };
             return Ok(null, "User registered");
@@ -147,7 +150,7 @@ public static class Server
         R("POST", "/register/auth/upgradeGuest", q =>
         {
             var name = q["authUsername"];
-            if (!Regex.IsMatch(name ?? "", @"^[\w.@-]+$") || string.IsNullOrEmpty(q["authPassword"])) return No(400, "An authUsername of letters, digits, _ . @ - and an authPassword required");
+            if (!UserName(name) || string.IsNullOrEmpty(q["authPassword"])) return No(400, "An authUsername of letters, digits, _ . @ - and an authPassword required");
             if (users.ContainsKey(name)) return No(403, "User already exists");
             foreach (var k in users.Where(kv => kv.Value.P == q.P).Select(kv => kv.Key).ToList()) users.Remove(k);
             q.P.Name = name;
