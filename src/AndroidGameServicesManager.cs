@@ -34,8 +34,8 @@ public class AndroidGameServicesManager : GameServicesManager
         Social.localUser.Authenticate(authSuccess =>
         {
             GlobalEventManager.Broadcast(GlobalEvent.HIDE_LOADING);
-            // Success maps to 0 and failure to 1; the loading overlay is hidden in either case.
-            callback(authSuccess ? 0 : 1);
+            // The loading overlay is hidden in either case.
+            callback(authSuccess ? AUTH_SUCCESS : AUTH_FAILED);
         });
     }
 

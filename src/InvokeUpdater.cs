@@ -16,14 +16,14 @@ public class InvokeUpdater : MonoBehaviour
     private void UpdateMatches()
     {
         MatchesManager.Instance.UpdateLoop();
-        Invoke("UpdateMatches", 15);
+        Invoke("UpdateMatches", GameConstants.MATCHES_UPDATE_TIMEOUT);
     }
 
     private void OnLevelChanged(int oldLevel, int newLevel)
     {
         if (newLevel == GameConstants.MAIN_SCENE)
         {
-            Invoke("UpdateMatches", 15);
+            Invoke("UpdateMatches", GameConstants.MATCHES_UPDATE_TIMEOUT);
         }
         else
         {

@@ -92,7 +92,7 @@ public class PlaceBetPopup : BasePopup
                 GlobalEventManager.Broadcast<string> (GlobalEvent.SHOW_MESSAGE, "You don't have any coins to place a bet");
                 return;
             }
-            SetBetPanel.InitiateValue (5, maxBetValue);
+            SetBetPanel.InitiateValue (GameConstants.DEFAULT_BET_VALUE, maxBetValue);
             ApplySelectOdd (selectedOdd);
 
         }

@@ -297,7 +297,7 @@ public class PlayerManager
     {
         string errorMsg = "An error occurred, please try again later";
 
-        if (errorCode == 403)
+        if (errorCode == ServerManager.HTTP_FORBIDDEN)
         {
             errorMsg = "Cannot place bet, match already started";
         }

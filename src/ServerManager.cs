@@ -57,7 +57,7 @@ public class ServerManager
 			LoginAsGuest (PlayerPrefs.GetString (PREFS_GUEST_HASH, string.Empty), PlayerPrefs.GetString (PREFS_DEVICE_ID, string.Empty));
 		} else {
 			GameServicesManager.Instance.AuthenticateUser((authStatus) => {
-				if(authStatus == 0){
+				if(authStatus == GameServicesManager.AUTH_SUCCESS){
 					string username = GameServicesManager.Instance.User.id.ToLower();
 					string password = GenerateSeededGuid(StableHash(GameServicesManager.Instance.User.id)).ToString();
 					
@@ -74,10 +74,10 @@ public class ServerManager
 
 		GameServicesManager.Instance.AuthenticateUser((authStatus) => {
 			switch(authStatus){
-			case 0:
+			case GameServicesManager.AUTH_SUCCESS:
 				SyncGuestAccount();
 				break;
-			case 2:
+			case GameServicesManager.AUTH_ALREADY_REQUESTED:
 				if(GameServicesManager.Instance.User.authenticated){
 					SyncGuestAccount();
 				} else {

@@ -69,7 +69,7 @@ namespace UnityEngine.UI.Extensions
             }
 
             // initiate the horizontal scroll
-            HorizontalScrollSnap.Init(22,
+            HorizontalScrollSnap.Init(PREV_DAYS_COUNT + NEXT_DAYS_COUNT + 1,
                 OnBeginDrag,
                 OnDateScroll,
                 OnDateChanged);
