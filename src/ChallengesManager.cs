@@ -112,17 +112,17 @@ public class ChallengesManager
         // unknown type logs an error, and then nothing is shown or logged as seen.
         switch((string) cachedChallengeJson["challenge"]["challengeType"])
         {
-            case "DAILY":
+            case Challenge.DAILY_TYPE:
                 GlobalEventManager.Broadcast<DailyChallenge>(GlobalEvent.SHOW_DAILY_CHALLENGE_POPUP, new DailyChallenge(cachedChallengeJson["challenge"]));
-                RegisterEventChallengeSeen("DAILY");
+                RegisterEventChallengeSeen(Challenge.DAILY_TYPE);
                 break;
-            case "WEEKLY":
+            case Challenge.WEEKLY_TYPE:
                 GlobalEventManager.Broadcast<WeeklyChallenge>(GlobalEvent.SHOW_WEEKLY_CHALLENGE_POPUP, new WeeklyChallenge(cachedChallengeJson["challenge"]));
-                RegisterEventChallengeSeen("WEEKLY");
+                RegisterEventChallengeSeen(Challenge.WEEKLY_TYPE);
                 break;
-            case "MONTHLY":
+            case Challenge.MONTHLY_TYPE:
                 GlobalEventManager.Broadcast<MonthlyChallenge>(GlobalEvent.SHOW_MONTHLY_CHALLENGE_POPUP, new MonthlyChallenge(cachedChallengeJson["challenge"]));
-                RegisterEventChallengeSeen("MONTHLY");
+                RegisterEventChallengeSeen(Challenge.MONTHLY_TYPE);
                 break;
             default:
                 Debug.LogError("No challenge found");

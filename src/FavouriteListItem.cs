@@ -16,13 +16,13 @@ public class FavouriteListItem : MonoBehaviour
 
 		switch(favourite.ItemType)
 		{
-			case "LEAGUE":
+			case Favourite.TYPE_LEAGUE:
 			{
 				Title.text = TeamUtils.GetLeagueName(fav.ItemId);
 				Icon.overrideSprite = TeamUtils.GetLeagueLogo(fav.ItemId);
 			}break;
 			
-			case "TEAM":
+			case Favourite.TYPE_TEAM:
 			{
 				Title.text = TeamUtils.GetTeamAbbreviation(fav.ItemId);
 				Icon.overrideSprite = TeamUtils.GetTeamLogo(fav.ItemId);

@@ -48,21 +48,21 @@ public class LiveStreamEventItem : MonoBehaviour {
 
 	string GetEventTypeLabel (string eventType) {
 		switch (eventType) {
-			case "GOAL":
+			case MatchEvent.EVENT_TYPE_GOAL:
 			return "Goal By:";
-			case "OWN_GOAL":
+			case MatchEvent.EVENT_TYPE_OWN_GOAL:
 			return "Own Goal By:";
-			case "PENALTY":
+			case MatchEvent.EVENT_TYPE_PENALTY:
 			return "Penalty By:";
-			case "MISSED_PENALTY":
+			case MatchEvent.EVENT_TYPE_MISSED_PENALTY:
 			return "Missed Penalty By:";
-			case "YELLOW_CARD":
+			case MatchEvent.EVENT_TYPE_YELLOW_CARD:
 			return "Foul By:";
-			case "RED_CARD":
+			case MatchEvent.EVENT_TYPE_RED_CARD:
 			return "Foul By:";
-			case "YELLOW_RED":
+			case MatchEvent.EVENT_TYPE_YELLOW_RED:
 			return "Foul By:";
-			case "SUBSTITUTION":
+			case MatchEvent.EVENT_TYPE_SUBSTITUTION:
 			return "Substitution:";
 			default:
 			return "Unknown:";

@@ -25,7 +25,7 @@ public class LiveStreamPage : MonoBehaviour {
 	
 	public void OnShow () {
 		match = MatchInfoPage.MatchInfo;
-		if (match.MatchState == "NON_STARTED") {
+		if (match.MatchState == Match.NON_STARTED_STATE) {
 			NoDataAvailable.SetActive(true);
 			ScrollView.gameObject.SetActive(false);
 		} else {
@@ -72,7 +72,7 @@ public class LiveStreamPage : MonoBehaviour {
 	void UpdateMatchEvent(List <MatchEvent> matchEvents) {
 		int i = 0;
 		foreach (LiveStreamEventItem liveStreamItem in LiveStreamEventItems) {
-			if (matchEvents [i].MatchEventType == "HALF_TIME_STARTED" || matchEvents [i].MatchEventType == "FIRST_EXTRA_TIME" || matchEvents [i].MatchEventType == "SECOND_EXTRA_TIME") {
+			if (matchEvents [i].MatchEventType == MatchEvent.EVENT_TYPE_HALF_TIME_STARTED || matchEvents [i].MatchEventType == MatchEvent.EVENT_TYPE_FIRST_EXTRA_TIME || matchEvents [i].MatchEventType == MatchEvent.EVENT_TYPE_SECOND_EXTRA_TIME) {
 					i++;
 			}
 				liveStreamItem.UpdateUI(matchEvents[i], matchEvents[i].IsHome);
@@ -82,16 +82,16 @@ public class LiveStreamPage : MonoBehaviour {
 
 	void CreateMatchEvent (MatchEvent matchEvent) {
 			switch (matchEvent.MatchEventType) {
-			case "HALF_TIME_STARTED":
+			case MatchEvent.EVENT_TYPE_HALF_TIME_STARTED:
 				InstantiateMatchEvent("Half Time");
 				break;
-			case "FIRST_EXTRA_TIME":
+			case MatchEvent.EVENT_TYPE_FIRST_EXTRA_TIME:
 				InstantiateMatchEvent("First ET");
 				break;
-			case "SECOND_EXTRA_TIME":
+			case MatchEvent.EVENT_TYPE_SECOND_EXTRA_TIME:
 				InstantiateMatchEvent("Second ET");
 				break;
-			case "FULL_TIME":
+			case MatchEvent.EVENT_TYPE_FULL_TIME:
 				FullTimeLabel.SetActive(true);
 				break;
 			default:

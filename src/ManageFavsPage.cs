@@ -63,11 +63,11 @@ public class ManageFavsPage : BaseMainPage {
 		listItem.UpdateUI(favourite);
 
 		switch (favourite.ItemType) {
-		case "LEAGUE":
+		case Favourite.TYPE_LEAGUE:
 			listItem.transform.SetParent(LeaguesScrollView.content.transform, false);
 			LeaguesEmptyView.SetActive(false);
 			break;
-			case "TEAM":
+			case Favourite.TYPE_TEAM:
 			listItem.transform.SetParent(TeamsScrollView.content.transform, false);
 			TeamsEmptyView.SetActive(false);
 			break;

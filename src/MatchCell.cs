@@ -63,19 +63,19 @@ public class MatchCell : AccordionChild {
 			}
 
 			switch (match.MatchState) {
-			case "NON_STARTED":
+			case Match.NON_STARTED_STATE:
 				LiveIndicator.SetActive(false);
 				MatchDatePanel.SetActive(true);
 				VSText.SetActive(true);
 				ScorePanel.SetActive(false);
 				break;
-			case "LIVE":
+			case Match.LIVE_STATE:
 				LiveIndicator.SetActive(true);
 				MatchDatePanel.SetActive(false);
 				VSText.gameObject.SetActive(false);
 				ScorePanel.SetActive(true);
 				break;
-			case "FINISHED":
+			case Match.FINISHED_STATE:
 				LiveIndicator.SetActive(false);
 				MatchDatePanel.SetActive(true);
 				VSText.SetActive(false);
@@ -123,13 +123,13 @@ public class MatchCell : AccordionChild {
 	public void ToggleHomeFavourite () {
 		if(HomeFavToggle.isOn) {
 			GlobalEventManager.Broadcast(GlobalEvent.PLAY_CLICK_SOUND);
-			FavouritesManager.Instance.AddFavourite (homeId, "TEAM", (a) => {
+			FavouritesManager.Instance.AddFavourite (homeId, Favourite.TYPE_TEAM, (a) => {
 				GlobalEventManager.Broadcast(GlobalEvent.UPDATED_MATCHES);
 			}, () => {
 				HomeFavToggle.isOn = false;
 			});
 		} else {
-			FavouritesManager.Instance.RemoveFavourite (homeId, "TEAM", () => {
+			FavouritesManager.Instance.RemoveFavourite (homeId, Favourite.TYPE_TEAM, () => {
 				GlobalEventManager.Broadcast(GlobalEvent.UPDATED_MATCHES);
 			}, () => {
 				HomeFavToggle.isOn = true;
@@ -140,13 +140,13 @@ public class MatchCell : AccordionChild {
 	public void ToggleAwayFavourite () {
 		if(AwayFavToggle.isOn) {
 			GlobalEventManager.Broadcast(GlobalEvent.PLAY_CLICK_SOUND);
-			FavouritesManager.Instance.AddFavourite (awayId, "TEAM", (a) => {
+			FavouritesManager.Instance.AddFavourite (awayId, Favourite.TYPE_TEAM, (a) => {
 				GlobalEventManager.Broadcast(GlobalEvent.UPDATED_MATCHES);
 			}, () => {
 				AwayFavToggle.isOn = false;
 			});
 		} else {
-			FavouritesManager.Instance.RemoveFavourite (awayId, "TEAM", () => {
+			FavouritesManager.Instance.RemoveFavourite (awayId, Favourite.TYPE_TEAM, () => {
 				GlobalEventManager.Broadcast(GlobalEvent.UPDATED_MATCHES);
 			}, () => {
 				AwayFavToggle.isOn = true;

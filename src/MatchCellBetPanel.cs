@@ -52,7 +52,7 @@ public class MatchCellBetPanel : MonoBehaviour {
 		BetCollectedPanel.SetActive(false);
 		GameEndedPanel.SetActive(false);
 		
-		if (match == null || match.MatchState == "FINISHED") {
+		if (match == null || match.MatchState == Match.FINISHED_STATE) {
 			if (bet != null){
 				if(bet.Collected){
 					BetCollectedPanel.SetActive(true);
@@ -63,10 +63,10 @@ public class MatchCellBetPanel : MonoBehaviour {
 					CollectButton.gameObject.SetActive (false);
 					DismissButton.gameObject.SetActive (false);
 					switch (bet.Status) {
-					case "WON" :
+					case Bet.BET_WON :
 						CollectButton.gameObject.SetActive (true);
 						break;
-					case "LOST" :
+					case Bet.BET_LOST :
 						DismissButton.gameObject.SetActive (true);
 						break;
 					default:
@@ -81,7 +81,7 @@ public class MatchCellBetPanel : MonoBehaviour {
 			}
 		} else {
 			switch (match.MatchState) {
-			case "NON_STARTED":
+			case Match.NON_STARTED_STATE:
 				if (bet != null) {
 					BetStatusPanel.SetActive (true);
 					CollectButton.gameObject.SetActive (false);
@@ -100,7 +100,7 @@ public class MatchCellBetPanel : MonoBehaviour {
 				}
 				break;
 			
-			case "LIVE":
+			case Match.LIVE_STATE:
 				if (bet != null) {
 					BetStatusPanel.SetActive (true);
 					CollectButton.gameObject.SetActive (false);
@@ -119,12 +119,12 @@ public class MatchCellBetPanel : MonoBehaviour {
 	private void UpdateCircleColor(){
 		Image chosenCircle;
 		switch (bet.SelectedOdd) {
-		case "HOME":
+		case Bet.BET_ON_HOME:
 			chosenCircle = HomeCircle;
 			DrawCircle.color = grey;
 			AwayCircle.color = grey;
 			break;
-		case "AWAY":
+		case Bet.BET_ON_AWAY:
 			chosenCircle = AwayCircle;
 			HomeCircle.color = grey;
 			DrawCircle.color = grey;
@@ -137,11 +137,11 @@ public class MatchCellBetPanel : MonoBehaviour {
 		}
 		
 		switch (bet.Status) {
-		case "LOST":
+		case Bet.BET_LOST:
 			chosenCircle.color = red;
 			break;
 		
-		case "WON":
+		case Bet.BET_WON:
 			chosenCircle.color = green;
 			break;
 		
@@ -154,7 +154,7 @@ public class MatchCellBetPanel : MonoBehaviour {
 	private void UpdateBetValue(){
 		BetValue.text = NumberUtils.FormatNumber (bet.BetValue);
 		switch (bet.Status) {
-		case "LOST" :
+		case Bet.BET_LOST :
 			ReturnLabel.text = "Lost";
 			ReturnValue.text = NumberUtils.FormatNumber (bet.BetValue);
 			break;
@@ -168,7 +168,7 @@ public class MatchCellBetPanel : MonoBehaviour {
 	private void UpdateCollectedBetValue(){
 		CollectedBetValue.text = NumberUtils.FormatNumber (bet.BetValue);
 		switch (bet.Status) {
-		case "LOST" :
+		case Bet.BET_LOST :
 			CollectedReturnLabel.text = "Lost";
 			CollectedReturnValue.text = NumberUtils.FormatNumber (bet.BetValue);
 			break;

@@ -109,14 +109,14 @@ public class MatchInfoPage : BaseMainPage {
 			HourMarker.text = MatchInfo.MatchDate.ToString ("tt");
 			
 			switch (MatchInfo.MatchState) {
-			case "NON_STARTED" :
+			case Match.NON_STARTED_STATE :
 				VSText.SetActive (true);
 				ScorePanel.SetActive (false);
 				MatchStatus.text = "Upcoming";
 				MatchDate.gameObject.SetActive (true);
 				HourMarker.gameObject.SetActive (true);
 				break;
-			case "LIVE" :
+			case Match.LIVE_STATE :
 				VSText.SetActive (false);
 				ScorePanel.SetActive (true);
 				MatchStatus.text = "Live";

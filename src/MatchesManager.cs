@@ -123,7 +123,7 @@ public class MatchesManager {
         {
             // Only NON_STARTED matches count, and the earliest MatchDate wins; returns null when
             // the team has none.
-            if (match.MatchState.Equals("NON_STARTED"))
+            if (match.MatchState.Equals(Match.NON_STARTED_STATE))
             {
                 if (match.HomeId.Equals(teamId) || match.AwayId.Equals(teamId))
                 {
@@ -230,7 +230,7 @@ public class MatchesManager {
 
             // Negative scores count as not yet known, so the bet is refetched only when both
             // scores are zero or more.
-            if (matches[id].MatchState == "FINISHED" && matches[id].AwayFTScore >= 0 && matches[id].HomeFTScore >= 0)
+            if (matches[id].MatchState == Match.FINISHED_STATE && matches[id].AwayFTScore >= 0 && matches[id].HomeFTScore >= 0)
             {
                 Bet playerBet = PlayerManager.Instance.GetMatchBet(id);
                 if (playerBet != null) PlayerManager.Instance.GetBet(playerBet.Id);

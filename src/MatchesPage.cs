@@ -53,14 +53,14 @@ public class MatchesPage : BaseMainTabPage {
 				if(leagueAccordion.header.extraToggle.isOn){
 					GlobalEventManager.Broadcast(GlobalEvent.PLAY_CLICK_SOUND);
 
-					FavouritesManager.Instance.AddFavourite(league.Id, "LEAGUE", 
+					FavouritesManager.Instance.AddFavourite(league.Id, Favourite.TYPE_LEAGUE, 
 						delegate(Favourite obj){}, 
 						delegate{
 							leagueAccordion.header.extraToggle.isOn = false;
 						}
 					);	
 				}else{
-					FavouritesManager.Instance.RemoveFavourite(league.Id, "LEAGUE", 
+					FavouritesManager.Instance.RemoveFavourite(league.Id, Favourite.TYPE_LEAGUE, 
 						delegate(){}, 
 						delegate{
 							leagueAccordion.header.extraToggle.isOn = true;

@@ -43,7 +43,7 @@ public class NotificationBar : MonoBehaviour
 
         //When we launch the app and we haven't done the challenge just show this notification.
         if(ChallengesManager.Instance.HasPendingChallenge) {
-            Show("Solve the pending challenge to get free coins!", "CHALLENGE", null);
+            Show("Solve the pending challenge to get free coins!", NotificationsManager.CHALLENGE_NOTIFICATION_TYPE, null);
         } 
     }
 
@@ -63,13 +63,13 @@ public class NotificationBar : MonoBehaviour
         // replaces the target of an older one.
         switch (notificationType)
         {
-            case "BET_WON":
+            case NotificationsManager.BET_WON_NOTIFICATION_TYPE:
                 // Loading stays on screen during the update, and ShowCollect and ShowError both
                 // hide it when they run.
                 MatchesManager.Instance.UpdateLoop(ShowCollect, ShowError, true);
                 GlobalEventManager.Broadcast(GlobalEvent.SHOW_LOADING);
                 break;
-            case "FAV_TEAM_GAME":
+            case NotificationsManager.FAV_TEAM_GAME_NOTIFICATION_TYPE:
                 Match favMatch = MatchesManager.Instance.GetFirstMatchFor(favId);
                 // If there is no match, no popup opens, but the bar is still hidden below.
                 if (favMatch != null)
@@ -92,11 +92,11 @@ public class NotificationBar : MonoBehaviour
                     GlobalEventManager.Broadcast<Match, Bet, int>(GlobalEvent.SHOW_PLACE_BET_POPUP, favMatch, bet, defaultSelection);
                 }
                 break;
-            case "FAV_LEAGUE_GAME":
+            case NotificationsManager.FAV_LEAGUE_GAME_NOTIFICATION_TYPE:
                 GlobalEventManager.Broadcast(GlobalEvent.PLAY_CLICK_SOUND);
-                GlobalEventManager.Broadcast(GlobalEvent.GO_TO_MAIN_TAB, "FAVS");
+                GlobalEventManager.Broadcast(GlobalEvent.GO_TO_MAIN_TAB, MainTabPanel.FAVS_TAB_ID);
                 break;
-            case "CHALLENGE":
+            case NotificationsManager.CHALLENGE_NOTIFICATION_TYPE:
                 ChallengesManager.Instance.ShowOrRequestChallenge();
                 break;
             default:
@@ -127,7 +127,7 @@ public class NotificationBar : MonoBehaviour
         else
         {
             GlobalEventManager.Broadcast(GlobalEvent.PLAY_CLICK_SOUND);
-            GlobalEventManager.Broadcast(GlobalEvent.GO_TO_MAIN_TAB, "BETS");
+            GlobalEventManager.Broadcast(GlobalEvent.GO_TO_MAIN_TAB, MainTabPanel.BETS_TAB_ID);
         }
 
         GlobalEventManager.Broadcast(GlobalEvent.HIDE_LOADING);
@@ -145,11 +145,11 @@ public class NotificationBar : MonoBehaviour
         notificationType = noteType;
         // noteType must not be null, because calling Equals on it would throw. Any other type
         // leaves favId and matchId holding their previous values.
-        if (noteType.Equals("FAV_TEAM_GAME") || noteType.Equals("FAV_LEAGUE_GAME"))
+        if (noteType.Equals(NotificationsManager.FAV_TEAM_GAME_NOTIFICATION_TYPE) || noteType.Equals(NotificationsManager.FAV_LEAGUE_GAME_NOTIFICATION_TYPE))
         {
             favId = objectId;
         }
-        else if (noteType.Equals("BET_WON"))
+        else if (noteType.Equals(NotificationsManager.BET_WON_NOTIFICATION_TYPE))
         {
             matchId = objectId;
         }

@@ -74,9 +74,9 @@ public class PlaceBetPopup : BasePopup
         this.bet = bet;
 
         odds = new List<Odd> ();
-        odds.Add (new Odd (match.HomeId, TeamUtils.GetTeamName(match.HomeId), match.HomeName, match.HomeOdd, "HOME", TeamUtils.GetTeamLogo (match.HomeId)));
-        odds.Add (new Odd ("Draw", "Draw", "Draw", match.DrawOdd, "DRAW", null));
-        odds.Add (new Odd (match.AwayId, TeamUtils.GetTeamName(match.AwayId), match.AwayName, match.AwayOdd, "AWAY", TeamUtils.GetTeamLogo (match.AwayId)));
+        odds.Add (new Odd (match.HomeId, TeamUtils.GetTeamName(match.HomeId), match.HomeName, match.HomeOdd, Bet.BET_ON_HOME, TeamUtils.GetTeamLogo (match.HomeId)));
+        odds.Add (new Odd ("Draw", "Draw", "Draw", match.DrawOdd, Bet.BET_ON_DRAW, null));
+        odds.Add (new Odd (match.AwayId, TeamUtils.GetTeamName(match.AwayId), match.AwayName, match.AwayOdd, Bet.BET_ON_AWAY, TeamUtils.GetTeamLogo (match.AwayId)));
 
         if (bet == null)
         {
@@ -147,9 +147,9 @@ public class PlaceBetPopup : BasePopup
     {
         switch (selectedOdd)
         {
-            case "HOME":
+            case Bet.BET_ON_HOME:
                 return 0;
-            case "AWAY":
+            case Bet.BET_ON_AWAY:
                 return 2;
             default:
                 return 1;

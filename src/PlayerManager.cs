@@ -69,7 +69,7 @@ public class PlayerManager
 
         foreach (Bet bet in bets)
         {
-            if (bet.Status == "CANCELED" || bet.Collected)
+            if (bet.Status == Bet.BET_CANCELED || bet.Collected)
             {
                 continue;
             }
@@ -93,7 +93,7 @@ public class PlayerManager
 
         foreach (Bet bet in bets)
         {
-            if (bet.Collected || (bet.Status != "WON" && bet.Status != "LOST"))
+            if (bet.Collected || (bet.Status != Bet.BET_WON && bet.Status != Bet.BET_LOST))
             {
                 continue;
             }
@@ -198,10 +198,10 @@ public class PlayerManager
         // Any state other than FINISHED or LIVE falls through and the bet is sent.
         switch (match.MatchState)
         {
-            case "FINISHED":
+            case Match.FINISHED_STATE:
                 GlobalEventManager.Broadcast(GlobalEvent.SHOW_MESSAGE, "Cannot place a bet on a finished match");
                 return;
-            case "LIVE":
+            case Match.LIVE_STATE:
                 GlobalEventManager.Broadcast(GlobalEvent.SHOW_MESSAGE, "Cannot place a bet on a live match");
                 return;
         }
@@ -238,10 +238,10 @@ public class PlayerManager
 
         switch (match.MatchState)
         {
-            case "FINISHED":
+            case Match.FINISHED_STATE:
                 GlobalEventManager.Broadcast(GlobalEvent.SHOW_MESSAGE, "Cannot place a bet on a finished match");
                 return;
-            case "LIVE":
+            case Match.LIVE_STATE:
                 GlobalEventManager.Broadcast(GlobalEvent.SHOW_MESSAGE, "Cannot place a bet on a live match");
                 return;
         }
@@ -323,7 +323,7 @@ public class PlayerManager
         List<Bet> toCollect = new List<Bet>();
         foreach (Bet bet in bets)
         {
-            if (!bet.Collected && !bet.Status.Equals("PENDING"))
+            if (!bet.Collected && !bet.Status.Equals(Bet.BET_PENDING))
             {
                 idString += bet.Id + ";";
                 toCollect.Add(bet);
@@ -357,7 +357,7 @@ public class PlayerManager
             bet.Collected = true;
             // The callback receives true when at least one collected bet was WON, and false when
             // none was.
-            atLeastOneBetWonAnything |= bet.Status == "WON";
+            atLeastOneBetWonAnything |= bet.Status == Bet.BET_WON;
         }
 
         GlobalEventManager.Broadcast(GlobalEvent.PLAYER_BETS_UPDATED);

@@ -169,12 +169,12 @@ public class SelectFavPage : Closeable {
 
 	public void AddLeagueFavourite () {
 		GlobalEventManager.Broadcast (GlobalEvent.PLAY_CLICK_SOUND);
-		FavouritesManager.Instance.AddFavourite (selectedLeagueId, "LEAGUE", OnAddFavSuccess, delegate() {});
+		FavouritesManager.Instance.AddFavourite (selectedLeagueId, Favourite.TYPE_LEAGUE, OnAddFavSuccess, delegate() {});
 	}
 
 	public void AddTeamFavourite () {
 		GlobalEventManager.Broadcast (GlobalEvent.PLAY_CLICK_SOUND);
-		FavouritesManager.Instance.AddFavourite (selectedTeamId, "TEAM", OnAddFavSuccess, delegate() {});
+		FavouritesManager.Instance.AddFavourite (selectedTeamId, Favourite.TYPE_TEAM, OnAddFavSuccess, delegate() {});
 	}
 
 	void OnAddFavSuccess (Favourite favourite) {
