@@ -13,8 +13,6 @@ public abstract class GameServicesManager : MonoBehaviour
 	private static GameObject instance;
 	private static GameServicesManager instanceScript;
 
-    private static Action<bool> pv;
-
 	public static GameServicesManager Instance {
 		get {
 			if (instance == null) {

@@ -135,28 +135,28 @@ public class LeaderBoardPage : BaseMainTabPage {
 	void FillFriendsWinsData (List<LeaderBoardEntry> entries, LeaderBoardEntry playerEntry) {
 		friendWinsList = entries;
 		playerFriendsWins = playerEntry;
-		CreateLeaderBoradEntries(friendWinsList, playerEntry);
+		CreateLeaderBoardEntries(friendWinsList, playerEntry);
 	}
 
 	void FillFriendsCoinsData (List<LeaderBoardEntry> entries, LeaderBoardEntry playerEntry) {
 		friendCoinsList = entries;
 		playerFriendsCoins = playerEntry;
-		CreateLeaderBoradEntries(friendCoinsList, playerEntry);
+		CreateLeaderBoardEntries(friendCoinsList, playerEntry);
 	}
 
 	void FillWorldWinsData (List<LeaderBoardEntry> entries, LeaderBoardEntry playerEntry) {
 		worldWinsList = entries;
 		playerWorldWins = playerEntry;
-		CreateLeaderBoradEntries(worldWinsList, playerEntry);
+		CreateLeaderBoardEntries(worldWinsList, playerEntry);
 	}
 
 	void FillWorldCoinsData (List<LeaderBoardEntry> entries, LeaderBoardEntry playerEntry) {
 		worldCoinsList = entries;
 		playerWorldCoins = playerEntry;
-		CreateLeaderBoradEntries (worldCoinsList, playerEntry);
+		CreateLeaderBoardEntries (worldCoinsList, playerEntry);
 	}
 
-	void CreateLeaderBoradEntries (List<LeaderBoardEntry> entries, LeaderBoardEntry playerEntry) {
+	void CreateLeaderBoardEntries (List<LeaderBoardEntry> entries, LeaderBoardEntry playerEntry) {
 		if (entries != null) {
 			foreach (var entry in entries) {
 				InstantiateLeaderBoardElement(entry);

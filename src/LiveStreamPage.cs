@@ -35,10 +35,10 @@ public class LiveStreamPage : MonoBehaviour {
 	}
 
 	void InstantiateLiveStreamEvent (MatchEvent matchEvent) {
-		LiveStreamEventItem liveSteamEvent = PoolingSystem.Instance.SpawnLiveStreamEventItem();
-		LiveStreamEventItems.Add(liveSteamEvent);
-		liveSteamEvent.UpdateUI(matchEvent, matchEvent.IsHome);
-		liveSteamEvent.transform.SetParent(ScrollView.content.transform, false);
+		LiveStreamEventItem liveStreamEvent = PoolingSystem.Instance.SpawnLiveStreamEventItem();
+		LiveStreamEventItems.Add(liveStreamEvent);
+		liveStreamEvent.UpdateUI(matchEvent, matchEvent.IsHome);
+		liveStreamEvent.transform.SetParent(ScrollView.content.transform, false);
 	}
 	
 	void ClearLiveStreamEvents() {

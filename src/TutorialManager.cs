@@ -139,10 +139,10 @@ public class TutorialManager : MonoBehaviour
     public void ContinueTutorial()
     {
         GlobalEventManager.Broadcast(GlobalEvent.PLAY_CLICK_SOUND);
-        PalyNextTutorial();
+        PlayNextTutorial();
     }
 
-    private void PalyNextTutorial()
+    private void PlayNextTutorial()
     {
         tutorialState = SelectNextTutorial();
         if (tutorialState == TutorialState.NONE)
@@ -285,15 +285,15 @@ public class TutorialManager : MonoBehaviour
         yield return new WaitForEndOfFrame();
         if (cell == null)
         {
-            GlobalEventManager.Broadcast(GlobalEvent.GET_MATCH_CELL, preparedMatch.Id, new Action<MatchCell>((cellf) => {
-                StartCoroutine(GetMatchCell(cellf));
+            GlobalEventManager.Broadcast(GlobalEvent.GET_MATCH_CELL, preparedMatch.Id, new Action<MatchCell>((foundCell) => {
+                StartCoroutine(GetMatchCell(foundCell));
                 return;
             }));
         } else
         {
             matchCell = cell;
             yield return new WaitForEndOfFrame();
-            PalyNextTutorial();
+            PlayNextTutorial();
         }
     }
     
@@ -320,17 +320,17 @@ public class TutorialManager : MonoBehaviour
 
     private void ShowPlaceBet(Match match, Bet bet, int selectedOdd)
     {
-        PalyNextTutorial();
+        PlayNextTutorial();
     }
 
     private void BetPlaced()
     {
-        PalyNextTutorial();
+        PlayNextTutorial();
     }
 
     private void ShowCollectPopup(Match match, Bet bet, Action callback)
     {
-        PalyNextTutorial();
+        PlayNextTutorial();
     }
 
     public void SkipTutorial()
