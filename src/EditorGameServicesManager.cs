@@ -40,8 +40,7 @@ public class EditorGameServicesManager : GameServicesManager, ILocalUser {
 	bool ILocalUser.authenticated
 	{
 		get { 
-			var authenticated = PlayerPrefs.GetInt("EditorAuth", 0) == 1;
-			return authenticated;
+			return PlayerPrefs.GetInt("EditorAuth", 0) == 1;
 		}
 	}
 

@@ -22,7 +22,7 @@ public class MonthlyChallenge : Challenge
     {
         get
         {
-            string firstCapStr = IsFirstCap == true ? "first" : "last";
+            string firstCapStr = IsFirstCap ? "first" : "last";
             List<string> list = new List<string>();
             list.Add("When was the " + firstCapStr + " international match for " + CountryName + "'s legend " + FirstName + " " + LastName + "?");
             if (!NickName.Equals("NA"))

@@ -139,8 +139,7 @@ public class ServerManager
 		Byte[] bytes = new Byte[16];
 		rnd.NextBytes(bytes);
 		
-		Guid guid = new Guid(bytes);
-		return guid;
+		return new Guid(bytes);
 	}
 
 	private void LoginAsUser(string username, string password){

@@ -207,7 +207,7 @@ namespace UnityEngine.UI.Extensions
             // however, we want date to be a bit bigger than
             // the rest to be in focus
             TweenAnimator.Instance.AddAnimation(new ScaleTweenAnimation(items[currentIndex].transform, Vector3.one * SCALE_SIZE, 0.2f));
-            TweenAnimator.Instance.AddAnimation(new ScaleTweenAnimation(currentItem.transform, Vector3.one * 1, 0.2f));
+            TweenAnimator.Instance.AddAnimation(new ScaleTweenAnimation(currentItem.transform, Vector3.one, 0.2f));
 
             currentItem = items[currentIndex];
         }
